@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Android.OS;
 using Lib.Entity;
 using Lib.Service;
 using Newtonsoft.Json;

@@ -1,7 +1,6 @@
 using Lib;
 using Lib.Entity;
 using System.Runtime.CompilerServices;
-using Lib.Payment;
 
 namespace Lib.ViewModels.Ads
 {
