@@ -26,8 +26,12 @@ namespace Lib
         #endregion
 
         #region Properties
-        internal static string GetUrl { get { return string.Format(Url); } }
-        internal static string GetUploadUrl { get { return string.Format(ImageUploadUrl); } }
+        internal static string GetUrl { get { return string.Format(Server == null ? Url : Server + "/app/service-secure.php"); } }
+        internal static string GetUploadUrl { get { return string.Format(Server == null ? ImageUploadUrl : Server + "/app/imageupload-secure.php"); } }
+        /// <summary>
+        /// The setting CYNOVIA_SERVER (e.g. http://127.0.0.1:8087) points the app at another backend.
+        /// </summary>
+        static string Server { get { return System.Environment.GetEnvironmentVariable("CYNOVIA_SERVER")?.TrimEnd('/'); } }
         #endregion
     }
 }
