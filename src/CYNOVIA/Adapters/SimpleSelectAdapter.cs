@@ -8,6 +8,7 @@ using Android.Widget;
 using CYNOVIA.Views;
 using Lib.Entity;
 using Android.Graphics;
+using Color = Android.Graphics.Color;
 
 /// <summary> Namespace for the mc. adapters. </summary>
 namespace CYNOVIA.Adapters

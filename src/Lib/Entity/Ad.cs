@@ -155,6 +155,15 @@ namespace Lib.Entity
         [JsonProperty("afgift")]
         public int Duty { get; set; }
 
+        /// <summary>
+        /// Values of Duty: Has (1) means the price is without Danish registration duty.
+        /// </summary>
+        public static class CarDuty
+        {
+            public const int None = 0;
+            public const int Has = 1;
+        }
+
         [JsonProperty("type")]
         public string Kind { get; set; }
 

@@ -775,7 +775,7 @@ namespace CYNOVIA.Activities.AdsContent
             // to the result list as JSON so that screen can page or refine it.
             GoogleAnalyticsManager.Current.HandleActionEvent (mModel.AnalyticsCategory, mModel.AnalyticsActionDealerAds, mAd.Seller.Id.ToString (), mAd.Id);
             try {
-                var search = new Search();
+                var search = new Lib.Entity.Search();
                 search.DealerId = mAd.Seller.Id;
                 var response = await Lib.Helper.Current.Search (search);
                 StopSpinner ();
@@ -825,6 +825,16 @@ namespace CYNOVIA.Activities.AdsContent
             // The message/rfc822 type limits the chooser to email apps.
             intent.SetType("message/rfc822");
             StartActivity(intent);
+        }
+
+        /// <summary>
+        /// Puts the link that the e-mail and SMS shares send, the ad's first image, on the clipboard.
+        /// </summary>
+        private void CopyLink()
+        {
+            var clipboard = (ClipboardManager)GetSystemService(ClipboardService);
+            clipboard.PrimaryClip = ClipData.NewPlainText(mModel.Copy, mAd.Images.Count > 0 ? mAd.Images[0].Large : string.Empty);
+            Toast.MakeText(this, mModel.Copy, ToastLength.Short).Show();
         }
 
         private void ShareOnSMS(string brand, string model, string description, string imageUrl)

@@ -158,7 +158,7 @@ namespace CYNOVIA.Activities.AdsContent
             var returnIntent = new Intent(this, typeof(Menu.Search));
             returnIntent.PutExtra("selected", picked);
 
-            SetResult(Result.Ok, returnIntent);
+            SetResult(Android.App.Result.Ok, returnIntent);
 
             Finish();
         }

@@ -1,5 +1,4 @@
 using Android.App;
-using CYNOVIA.Lib.ViewModels.Menu;
 
 namespace CYNOVIA.Activities.Menu
 {

@@ -66,7 +66,7 @@ namespace CYNOVIA.Activities.Menu
         ImageButton mRegistrationIdButton;
         Ad mAd;
         MyButton mProceed;
-        Search mSearch;
+        Lib.Entity.Search mSearch;
         Lib.ViewModels.Menu.Create mModel;
         GenericFragmentPagerAdaptor mGalleryAdapter;
         bool mUploadingImages = false;
@@ -110,7 +110,7 @@ namespace CYNOVIA.Activities.Menu
             base.OnCreate(savedInstanceState);
             mPhotos = new List<ImagePick>();
             AddView(Resource.Layout.UserAdsNew);
-            mSearch = new Search();
+            mSearch = new Lib.Entity.Search();
             mModel = new Lib.ViewModels.Menu.Create();
 
             Title = mModel.Title;

@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Webkit;
 
-using CYNOVIA.Lib.ViewModels.Menu;
 
 namespace CYNOVIA.Activities.Menu
 {

@@ -18,6 +18,7 @@ using Xamarin.Media;
 using Uri = Android.Net.Uri;
 using static System.Console;
 using Android.Content.PM;
+using Android.Provider;
 using System.Collections.Generic;
 using Android.Support.V4.Content;
 
@@ -151,7 +152,7 @@ namespace CYNOVIA.Activities.AdsContent.Configuration
 
                 var returnIntent = new Intent();
                 returnIntent.PutExtra("selected", JsonConvert.SerializeObject(items));
-                SetResult(Result.Ok, returnIntent);
+                SetResult(Android.App.Result.Ok, returnIntent);
                 Finish();
             }
             catch (Exception ex)
@@ -360,10 +361,10 @@ namespace CYNOVIA.Activities.AdsContent.Configuration
             return dialog;
         }
 
-        protected override async void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        protected override async void OnActivityResult(int requestCode, Android.App.Result resultCode, Intent data)
         {
             // A cancelled pick or camera shot returns before the adapter refresh at the end.
-            if (resultCode == Result.Canceled)
+            if (resultCode == Android.App.Result.Canceled)
             {
                 return;
             }

@@ -5,7 +5,7 @@ using Android.Webkit;
 using Android.Widget;
 using Newtonsoft.Json;
 using System.Net;
-using CYNOVIA.Activities.AdsContent.Success;
+using Android.Views;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Security.Cryptography;
