@@ -730,7 +730,7 @@ namespace Android.Support.V4.Widget
 		{
 			var list = mChildren.OfType<Android.Widget.ListView>().FirstOrDefault();
 			if (list?.Adapter != null)
-				text.AppendLine("menu: " + string.Join(" | ", Enumerable.Range(0, list.Adapter.Count).Select(i => i + " " + TextOf(list.Adapter.GetView(i, null, list)))));
+				text.AppendLine("menu: " + string.Join(" | ", Enumerable.Range(0, list.Adapter.Count).Select(i => i + " " + string.Join(" ", list.Adapter.GetView(i, null, list).Descendants(visibleOnly: true).OfType<Android.Widget.TextView>().Select(t => t.Text)))));
 			foreach (var child in mChildren.Where(c => c != list))
 				child.Print(text, depth);
 		}
