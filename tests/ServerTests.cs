@@ -82,7 +82,7 @@ namespace Tests
 			Assert.True(ad.Active);
 			Assert.Equal("ABS\nFlot", ad.FullDescription);
 
-			var image = await Helper.Current.UploadImage(ad.Id, Png(40, 20));
+			var image = await Helper.Current.UploadImage(ad.Id, TestImages.Png(40, 20));
 			Assert.True(image.Success);
 			using (var client = new System.Net.WebClient())
 			using (var thumbnail = System.Drawing.Image.FromStream(new MemoryStream(client.DownloadData(image.Data.ThumbnailLarge))))
@@ -113,8 +113,8 @@ namespace Tests
 		{
 			await TestServer.SignUp(dealer: true);
 			var ad = await TestServer.SaveAd("Honda", "CB500F", 2019, 45000);
-			var first = (await Helper.Current.UploadImage(ad.Id, Png(10, 10))).Data.Id;
-			var second = (await Helper.Current.UploadImage(ad.Id, Png(10, 10))).Data.Id;
+			var first = (await Helper.Current.UploadImage(ad.Id, TestImages.Png(10, 10))).Data.Id;
+			var second = (await Helper.Current.UploadImage(ad.Id, TestImages.Png(10, 10))).Data.Id;
 			await Helper.Current.SortImages(new SortAdImages { AdId = ad.Id, ImageIds = new List<int> { second } });
 			Assert.Equal(new[] { second, first }, await ImageIds());
 			Assert.True((await Helper.Current.DeleteImages(second, ad.Id)).Success);
@@ -208,16 +208,6 @@ namespace Tests
 		static async Task<int[]> ImageIds()
 		{
 			return (await Helper.Current.GetMyAds(new MyAds())).Data.Ads.Single().Images.Select(i => i.Id).ToArray();
-		}
-
-		static byte[] Png(int width, int height)
-		{
-			using (var bitmap = new Bitmap(width, height))
-			using (var stream = new MemoryStream())
-			{
-				bitmap.Save(stream, ImageFormat.Png);
-				return stream.ToArray();
-			}
 		}
 	}
 }

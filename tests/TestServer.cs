@@ -26,6 +26,10 @@ namespace Tests
 			probe.Stop();
 			var folder = Path.Combine(Path.GetTempPath(), "cynovia-server-" + Guid.NewGuid().ToString("N"));
 			var server = MarketServer.Start(port, folder);
+			// The server's ids start again in each run, so the device's preferences of an earlier run go.
+			var preferences = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "shared_prefs");
+			if (Directory.Exists(preferences))
+				Directory.Delete(preferences, true);
 			Environment.SetEnvironmentVariable("CYNOVIA_SERVER", server.Address);
 			return server;
 		});

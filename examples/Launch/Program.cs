@@ -13,7 +13,10 @@ namespace Launch
             var device = new Device(Assembly.Load("CYNOVIA"));
             device.Log = Console.Error;
             device.Start();
-            device.Serve(Console.In, Console.Out);
+            // The screens go to standard output; what the app itself writes to the console goes to standard error.
+            var screen = Console.Out;
+            Console.SetOut(Console.Error);
+            device.Serve(Console.In, screen);
         }
     }
 }

@@ -59,6 +59,8 @@ namespace Android.Host
 		void Loop()
 		{
 			SynchronizationContext.SetSynchronizationContext(new UiContext(this));
+			// The device's locale.
+			Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("da-DK");
 			foreach (var action in mQueue.GetConsumingEnumerable())
 			{
 				try { action(); }
@@ -149,6 +151,7 @@ namespace Android.Host
 				StartActivity(Application, intent, -1);
 			});
 			WaitIdle();
+			Layout();
 		}
 
 		// ---- activities and intents
@@ -305,7 +308,7 @@ namespace Android.Host
 						case "screen": break;
 						case "type": Type(arg(1), parts.Length > 2 ? parts[2] : ""); break;
 						case "click": Click(arg(1), parts.Length > 2 ? int.Parse(parts[2]) : 0); break;
-						case "check": var box = Find<CompoundButton>(arg(1), 0); box.PerformClick(); break;
+						case "check": Find<CompoundButton>(arg(1), parts.Length > 2 ? int.Parse(parts[2]) : 0); Click(arg(1), parts.Length > 2 ? int.Parse(parts[2]) : 0); break;
 						case "item": Item(arg(1), int.Parse(arg(2))); break;
 						case "scroll": Find<AdapterView>(arg(1), 0).ScrollToEnd(); break;
 						case "page": Find<ViewPager>(arg(1), 0).CurrentItem = int.Parse(arg(2)); break;
@@ -324,6 +327,7 @@ namespace Android.Host
 				Event("error: " + e.InnerException.Message);
 			}
 			WaitIdle();
+			Layout();
 			return Screen();
 		}
 
@@ -334,21 +338,24 @@ namespace Android.Host
 			Top.Window.Focus = view;
 		}
 
+		/// <summary>A tap: the view takes it, or else the nearest parent that takes clicks, or the list row it is in.</summary>
 		void Click(string id, int index)
 		{
 			var view = Find<View>(id, index);
 			if (!view.Enabled)
 				throw new InvalidOperationException(id + " is disabled");
-			if (view.PerformClick())
-				return;
-			// A row of a list: the list gets the click.
-			for (var parent = view.Parent; parent != null; view = parent, parent = parent.Parent)
+			for (var parent = view.Parent; ; view = parent, parent = parent.Parent)
+			{
+				if (view.PerformClick())
+					return;
 				if (parent is AdapterView list && list.RowOf(view) >= 0)
 				{
 					list.PerformItemClick(list.RowOf(view));
 					return;
 				}
-			throw new InvalidOperationException(id + " does not take clicks");
+				if (parent == null)
+					throw new InvalidOperationException(id + " does not take clicks");
+			}
 		}
 
 		void Item(string id, int position)
@@ -408,6 +415,18 @@ namespace Android.Host
 		}
 
 		// ---- the screen
+
+		/// <summary>Binds the lists in view, as laying out the screen does, and waits for what that starts.</summary>
+		void Layout()
+		{
+			Send(() =>
+			{
+				var root = (View)TopDialog?.ContentRoot ?? Top?.Window.DecorView;
+				foreach (var list in root?.Descendants(visibleOnly: true).OfType<AdapterView>().ToList() ?? new List<AdapterView>())
+					list.Bind();
+			});
+			WaitIdle();
+		}
 
 		public string Screen()
 		{

@@ -636,17 +636,17 @@ namespace CYNOVIA.Activities.AdsContent
                         // throwing.
                         if (DateTime.Now > time.AddHours (1)) {
                             await Lib.Helper.Current.AdOpened (mAd.Id);
-                            editor.PutString (key, DateTime.Now.ToLongTimeString ());
+                            editor.PutString (key, DateTime.Now.ToString ("o"));
                             editor.Apply ();
                         }
                     } else {
                         await Lib.Helper.Current.AdOpened (mAd.Id);
-                        editor.PutString (key, DateTime.Now.ToLongTimeString ());
+                        editor.PutString (key, DateTime.Now.ToString ("o"));
                         editor.Apply ();
                     }
                 } else {
                     await Lib.Helper.Current.AdOpened (mAd.Id);
-                    editor.PutString (key, DateTime.Now.ToLongTimeString ());
+                    editor.PutString (key, DateTime.Now.ToString ("o"));
                     editor.Apply ();
                 }
             } catch (Exception e) {
