@@ -388,7 +388,7 @@ namespace Android.Host
 		void Menu(int position)
 		{
 			var drawer = Top.Window.DecorView.Descendants().OfType<DrawerLayout>().FirstOrDefault();
-			var list = drawer?.Descendants().OfType<ListView>().FirstOrDefault();
+			var list = drawer?.List;
 			if (list == null)
 				throw new InvalidOperationException("this screen has no menu");
 			if (!drawer.Open)

@@ -43,7 +43,7 @@ namespace Android.Text
 			public Spanned(string html)
 			{
 				var text = Regex.Replace(html ?? "", @"<br\s*/?>|</p>", "\n", RegexOptions.IgnoreCase);
-				text = Regex.Replace(text, @"<a\s[^>]*href\s*=\s*['""]([^'""]*)['""][^>]*>(.*?)</a>", "$2 <$1>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+				text = Regex.Replace(text, @"<a\s[^>]*href\s*=\s*['""]([^'""]*)['""][^>]*>(.*?)</a>", "$2 ($1)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				mText = WebUtility.HtmlDecode(Regex.Replace(text, "<[^>]+>", "")).Trim();
 			}
 
@@ -158,12 +158,18 @@ namespace Android.Widget
 
 		public void SetTextColor(Graphics.Color color) { TextColor = color; }
 		public void SetText(Java.Lang.ICharSequence text, BufferType type) { Text = text?.ToString(); }
-		public void SetCompoundDrawablesWithIntrinsicBounds(Graphics.Drawables.Drawable left, Graphics.Drawables.Drawable top, Graphics.Drawables.Drawable right, Graphics.Drawables.Drawable bottom) { }
+		string mCompound;
+
+		public void SetCompoundDrawablesWithIntrinsicBounds(Graphics.Drawables.Drawable left, Graphics.Drawables.Drawable top, Graphics.Drawables.Drawable right, Graphics.Drawables.Drawable bottom)
+		{
+			var names = new[] { left, top, right, bottom }.OfType<Graphics.Drawables.ResourceDrawable>().Select(d => d.Name);
+			mCompound = names.Any() ? " [" + string.Join(" ", names) + "]" : null;
+		}
 
 		internal override string Describe()
 		{
 			if (!string.IsNullOrEmpty(mText))
-				return "\"" + (Password ? new string('*', mText.Length) : mText) + "\"";
+				return "\"" + (Password ? new string('*', mText.Length) : mText) + "\"" + mCompound;
 			return string.IsNullOrEmpty(Hint) ? (this is EditText ? "\"\"" : null) : "hint: " + Hint;
 		}
 
@@ -719,6 +725,7 @@ namespace Android.Support.V4.Widget
 		public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		internal bool Open { get; private set; }
+		internal Android.Widget.ListView List { get { return mChildren.OfType<Android.Widget.ListView>().FirstOrDefault(); } }
 
 		public bool IsDrawerOpen(Android.Views.View drawerView) { return Open; }
 		public void OpenDrawer(Android.Views.View drawerView) { Open = true; }
@@ -728,7 +735,7 @@ namespace Android.Support.V4.Widget
 		/// <summary>The drawer's entries in one line, then the screen's content.</summary>
 		internal override void Print(StringBuilder text, int depth)
 		{
-			var list = mChildren.OfType<Android.Widget.ListView>().FirstOrDefault();
+			var list = List;
 			if (list?.Adapter != null)
 				text.AppendLine("menu: " + string.Join(" | ", Enumerable.Range(0, list.Adapter.Count).Select(i => i + " " + string.Join(" ", list.Adapter.GetView(i, null, list).Descendants(visibleOnly: true).OfType<Android.Widget.TextView>().Select(t => t.Text)))));
 			foreach (var child in mChildren.Where(c => c != list))
