@@ -330,7 +330,10 @@ namespace Android.App
 
 			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { mDialog.AddButton(text, -1, handler); return this; }
 			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { mDialog.AddButton(text, -3, handler); return this; }
+			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { mDialog.AddButton(text, -2, handler); return this; }
+			public Builder SetTitle(string title) { mDialog.SetTitle(title); return this; }
 			public Builder SetMessage(string message) { mDialog.mMessage = message; return this; }
+			public Builder SetCancelable(bool cancelable) { mDialog.SetCancelable(cancelable); return this; }
 			public AlertDialog Show() { mDialog.Show(); return mDialog; }
 		}
 	}

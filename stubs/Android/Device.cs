@@ -240,26 +240,31 @@ namespace Android.Host
 			public Intent Intent;
 		}
 
-		/// <summary>The camera or photo app answers the waiting intent with the image file.</summary>
-		void Pick(string file)
+		/// <summary>The camera or photo app answers the waiting intent with the image file (the photo app with one or more).</summary>
+		void Pick(string names)
 		{
 			var pick = mPendingPick;
 			if (pick == null)
 				throw new InvalidOperationException("no app waits for an image");
-			if (!File.Exists(file))
+			var files = names.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(Path.GetFullPath).ToList();
+			foreach (var file in files.Where(f => !File.Exists(f)))
 				throw new FileNotFoundException("no such image", file);
 			mPendingPick = null;
 			Intent data = null;
 			if (pick.Intent.Action == Intent.ActionPick)
 			{
+				var uris = files.Select(f => Net.Uri.FromFile(new Java.IO.File(f))).ToList();
 				data = new Intent();
-				data.SetData(Net.Uri.FromFile(new Java.IO.File(Path.GetFullPath(file))));
+				if (uris.Count == 1)
+					data.SetData(uris[0]);
+				else
+					data.ClipData = new ClipData(uris);
 			}
 			else
 			{
 				var output = pick.Intent.GetParcelable(Provider.MediaStore.ExtraOutput) as Net.Uri;
 				if (output != null)
-					File.Copy(file, output.LocalPath, true);
+					File.Copy(files.Single(), output.LocalPath, true);
 			}
 			if (pick.Activity == Top)
 				pick.Activity.PerformActivityResult(pick.RequestCode, Result.Ok, data);

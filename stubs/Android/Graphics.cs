@@ -456,7 +456,7 @@ namespace Android.Media
 				using (var image = SD.Image.FromFile(mFile))
 				{
 					var item = image.PropertyItems.FirstOrDefault(p => p.Id == 0x0112);
-					return item == null ? "0" : BitConverter.ToUInt16(item.Value, 0).ToString();
+					return item == null ? null : BitConverter.ToUInt16(item.Value, 0).ToString();
 				}
 			}
 			catch (Exception)

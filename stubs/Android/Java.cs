@@ -97,6 +97,11 @@ namespace Java.IO
 
 		public string Path { get; private set; }
 
+		public override string ToString()
+		{
+			return Path;
+		}
+
 		public static File CreateTempFile(string prefix, string suffix, File directory)
 		{
 			System.IO.Directory.CreateDirectory(directory.Path);

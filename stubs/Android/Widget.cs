@@ -631,12 +631,33 @@ namespace Android.Webkit
 			Data = data;
 			mClient?.OnPageStarted(this, Url, null);
 			mClient?.OnPageFinished(this, Url);
+			// The page's scripts from other sites run through their stand-ins, if any.
+			foreach (Match script in Regex.Matches(data, @"<script[^>]*\ssrc=""([^""]+)""", RegexOptions.IgnoreCase))
+				foreach (var type in AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).Where(t => typeof(Host.IPageScript).IsAssignableFrom(t) && !t.IsInterface))
+				{
+					var stand = (Host.IPageScript)Activator.CreateInstance(type);
+					if (stand.Url == script.Groups[1].Value)
+						stand.Run(this, data);
+				}
 		}
 
 		internal override string Describe()
 		{
 			return Data == null ? Url : "(a page of " + Data.Length + " characters)";
 		}
+	}
+}
+
+namespace Android.Host
+{
+	/// <summary>
+	/// A script that a page loads from another site. The WebView fetches nothing, so a stand-in of that site's
+	/// script implements this, and the WebView runs it when a page it loads names its address.
+	/// </summary>
+	public interface IPageScript
+	{
+		string Url { get; }
+		void Run(Android.Webkit.WebView view, string page);
 	}
 }
 

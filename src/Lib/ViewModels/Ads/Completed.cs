@@ -17,7 +17,7 @@ namespace Lib.ViewModels.Ads
         /// <summary>
         /// The text contains line breaks and escaped quotes around the menu name "Mine annoncer".
         /// </summary>
-        public readonly string Paragraph = "Din annonce er nu oprettet.\n\nHvis du ønsker at stoppe annonceringen, så du kan slette annoncen under \"Mine annoncer\".\n\nDu kan ændre annoncen under \"Mine annoncer\" i menu'en.\"";
+        public readonly string Paragraph = "Din annonce er nu oprettet.\n\nHvis du ønsker at stoppe annonceringen, så du kan slette annoncen under \"Mine annoncer\".\n\nDu kan ændre annoncen under \"Mine annoncer\" i menu'en.";
 
     }
 }
