@@ -110,14 +110,20 @@ namespace Tests
 			device.Run("item listOfImages 1");
 			device.Run("dialog Vælg fra album");
 			device.Run("pick " + Photo("album", 800, 600));
+			device.Run("item listOfImages 2");
+			device.Run("dialog Vælg fra album");
+			Assert.Contains("listOfImages [ListView] 4 rows", device.Run("pick " + Photo("extra", 100, 100)));
+			Assert.Contains("listOfImages [ListView] 3 rows", device.Run("click image_picker_delete 2"));
 			var moved = device.Run("click image_picker_up 0");
 			Assert.Contains("[0] image_picker_image: [image 400x300]", moved);
 			var create = device.Run("click saveButton");
 			Assert.StartsWith("== Create", create);
 			Assert.Contains("activity_advertising_gallery_gallery [ViewPager] page 0 of 2", create);
 			Assert.Contains("activity_advertising_gallery_image [WebImageView] [image 800x600]", create);
-			device.Run("click proceed_button");
-			var images = (await MyOnlyAd()).Images;
+			Assert.StartsWith("== Completed", device.Run("click proceed_button"));
+			var ad = await MyOnlyAd();
+			Assert.Contains(ad.Id, (await Helper.Current.Search(new Search { Brand = "Kawasaki", Model = "Z900" })).Data.Ads.Select(a => a.Id));
+			var images = ad.Images;
 			Assert.Equal(2, images.Count);
 			using (var client = new System.Net.WebClient())
 			{
@@ -193,17 +199,19 @@ namespace Tests
 		}
 
 		[Fact]
-		public async Task AnOwnAdIsEditedAndSaved()
+		public async Task APaidOwnAdIsEditedAndSaved()
 		{
-			await TestServer.SignUp(dealer: true);
-			await TestServer.SaveAd("BMW", "S 1000 RR", 2020, 150000, a => a.Distance = 5000);
+			await TestServer.SignUp();
+			var ad = await TestServer.SaveAd("BMW", "S 1000 RR", 2020, 150000, a => a.Distance = 5000);
+			TestServer.Get("functions/accepted_abonnement.php?id=" + ad.Id + "&type=a&url=accepted&productid=1&refsite=AppAndroid");
 			var device = AppDevice.Start(logOff: false);
 			device.Run("menu 3");
 			var detail = device.Run("item myads_list 0");
-			Assert.Contains("TextViewPriceTop [MyTextView] \"Udløber aldrig\"", detail);
+			Assert.Contains("TextViewPriceTop [MyTextView] \"Fornyer: " + DateTime.Now.AddDays(28).ToString("dd.MM.yyyy") + "\"", detail);
 			var edit = device.Run("click ButtonEdit");
 			Assert.StartsWith("== Create", edit);
 			Assert.Contains("textview_price_value [MyEditText] \"150.000\"", edit);
+			Assert.Contains("proceed_button [MyButton] \"Gem ændringer\"", edit);
 			device.Run("type textview_price_value 140000");
 			var mine = device.Run("click proceed_button");
 			Assert.StartsWith("== MyAds", mine);
