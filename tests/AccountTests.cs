@@ -164,11 +164,7 @@ namespace Tests
 
 		static string OpenAd(Device device, string word)
 		{
-			device.Run("click btn_extended");
-			device.Run("type freetextvalue " + word);
-			System.Threading.Thread.Sleep(2500);
-			device.Run("click btn_proceed");
-			return device.Run("item list 1");
+			return device.SearchFor(word).OpenFirstAd();
 		}
 	}
 }

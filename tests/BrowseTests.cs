@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Threading.Tasks;
 using Android.Host;
 using Lib;
@@ -30,27 +29,19 @@ namespace Tests
 			return word;
 		}
 
-		/// <summary>The search screen with the word typed, once its 2 s pause has run the count.</summary>
 		static Device SearchFor(string word)
 		{
-			var device = AppDevice.Start();
-			device.Run("click btn_extended");
-			device.Run("type freetextvalue " + word);
-			Thread.Sleep(2500);
-			return device;
+			return AppDevice.Start().SearchFor(word);
 		}
 
-		/// <summary>The row of a list or dialog on the screen that shows the text.</summary>
 		static int Row(string screen, string text)
 		{
-			var match = Regex.Matches(screen, @"^\s*\[?(\d+)(?:\]|:) (.*)$", RegexOptions.Multiline).Cast<Match>().First(m => m.Groups[2].Value.Contains(text));
-			return int.Parse(match.Groups[1].Value);
+			return AppDevice.Row(screen, text);
 		}
 
 		static string OpenFirstAd(Device device)
 		{
-			var results = device.Run("click btn_proceed");
-			return device.Run("item list " + Row(results, "Suzuki"));
+			return device.OpenFirstAd();
 		}
 
 		[Fact]

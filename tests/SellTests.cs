@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Android.Host;
 using EU.Epay.Library;
@@ -16,9 +15,9 @@ namespace Tests
 	/// </summary>
 	public class SellTests
 	{
-		static string Row(string screen, string text)
+		static int Row(string screen, string text)
 		{
-			return Regex.Matches(screen, @"^\s*\[?(\d+)(?:\]|:) (.*)$", RegexOptions.Multiline).Cast<Match>().First(m => m.Groups[2].Value.Contains(text)).Groups[1].Value;
+			return AppDevice.Row(screen, text);
 		}
 
 		static void Pick(Device device, string view, string text)

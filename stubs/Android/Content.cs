@@ -218,7 +218,7 @@ namespace Android.Content
 		/// <summary>The media store's answer for a file URI: the file's path as its data column.</summary>
 		public Database.ICursor Query(Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
 		{
-			return new Database.Cursor(projection, uri.LocalPath);
+			return new Database.Cursor(projection, uri.Path);
 		}
 	}
 
@@ -532,7 +532,6 @@ namespace Android.Net
 
 		public string Scheme { get { var colon = mText.IndexOf(':'); return colon < 0 ? null : mText.Substring(0, colon); } }
 		public string Path { get { return mText.StartsWith("file://") ? mText.Substring(7) : mText; } }
-		internal string LocalPath { get { return Path; } }
 
 		public override string ToString()
 		{

@@ -264,7 +264,7 @@ namespace Android.Host
 			{
 				var output = pick.Intent.GetParcelable(Provider.MediaStore.ExtraOutput) as Net.Uri;
 				if (output != null)
-					File.Copy(files.Single(), output.LocalPath, true);
+					File.Copy(files.Single(), output.Path, true);
 			}
 			if (pick.Activity == Top)
 				pick.Activity.PerformActivityResult(pick.RequestCode, Result.Ok, data);
