@@ -81,6 +81,9 @@ namespace Tests
 			var screen = device.Run("back");
 			Assert.StartsWith("== Search", screen);
 			Assert.Contains("toast: Klik på 'BACK' igen for at lukke app'en", screen);
+			screen = device.Run("back 2");
+			Assert.StartsWith("(no app on the screen)", screen);
+			Assert.Contains("the app went to the background", screen);
 		}
 	}
 }

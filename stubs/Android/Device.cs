@@ -318,7 +318,7 @@ namespace Android.Host
 						case "scroll": Find<AdapterView>(arg(1), 0).ScrollToEnd(); break;
 						case "page": Find<ViewPager>(arg(1), 0).CurrentItem = int.Parse(arg(2)); break;
 						case "dialog": DialogCommand(line.Trim().Substring(6).Trim()); break;
-						case "back": Back(); break;
+						case "back": for (var n = parts.Length > 1 ? int.Parse(parts[1]) : 1; n > 0; n--) Back(); break;
 						case "home": Top.OnOptionsItemSelected(new MenuItem(Android.Resource.Id.Home, "")); break;
 						case "menu": Menu(int.Parse(arg(1))); break;
 						case "option": var item = Top.OptionsMenu.Items[int.Parse(arg(1))]; Top.OnOptionsItemSelected(item); break;
