@@ -54,7 +54,7 @@ namespace Tests
 			var nl = Environment.NewLine;
 			Assert.Equal("Vej 1" + nl + "8000 Aarhus" + nl + "Tlf. 12 34 56 78",
 				new User { Address = "Vej 1", Zip = "8000", City = "Aarhus", PhoneNumber = "1234 5678" }.GetAddress());
-			Assert.Equal(nl + "Aarhus", new User { City = "Aarhus" }.GetAddress());
+			Assert.Equal("Aarhus", new User { City = "Aarhus" }.GetAddress());
 		}
 
 		[Fact]

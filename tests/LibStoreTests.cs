@@ -14,12 +14,13 @@ namespace Tests
 		[Fact]
 		public void UserManagerKeepsTheSignedInUserAndForgetsItOnLogOff()
 		{
-			UserManager.Current.Save(new User { Id = 42, Dealer = true, CKey = "key", FirstName = "Ole", Email = "ole@example.dk", Zip = "8000" });
+			UserManager.Current.Save(new User { Id = 42, Dealer = true, CKey = "key", FirstName = "Ole", Email = "ole@example.dk", Zip = "8000", Password = "Hemmelig1" });
 			var user = UserManager.Current.Get();
 			Assert.Equal(42, user.Id);
 			Assert.True(user.Dealer);
 			Assert.Equal("key", user.CKey);
 			Assert.Equal("ole@example.dk", user.Email);
+			Assert.Equal("", user.Password);
 
 			UserManager.Current.Save(new User { Id = 7, Email = "ny@example.dk" });
 			Assert.Equal(7, UserManager.Current.Get().Id);

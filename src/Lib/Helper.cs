@@ -86,12 +86,13 @@ namespace Lib
             if (mFavorites == null)
                 mFavorites = new List<Ad>();
 
-            mFavorites.Add(ad);
-
             if (CurrentUser==null)
                 return new Response { Success = false, Message = "" };
 
-            return await UserService.Current.AddFavorite(new FavoriteReferer { UserId = CurrentUser.Id, CKey = CurrentUser.CKey, AdId = ad.Id }, DefaultCts.Token);
+            var response = await UserService.Current.AddFavorite(new FavoriteReferer { UserId = CurrentUser.Id, CKey = CurrentUser.CKey, AdId = ad.Id }, DefaultCts.Token);
+            if (response.Success && !IsFavorite(ad))
+                mFavorites.Add(ad);
+            return response;
         }
 
         public async Task<Response> RemoveFavorite(int id)
@@ -310,6 +311,7 @@ namespace Lib
         {
             Database.UserManager.Current.Remove();
             mUser = null;
+            mFavorites = null;
         }
 
         public async Task<Response<List<Color>>> GetColors(bool fromService = true)

@@ -129,7 +129,8 @@ namespace Lib.Database
 							cmd.Parameters.AddWithValue ("@MembershipNumber", user.MembershipNumber);
 							cmd.Parameters.AddWithValue ("@Email", user.Email);
 							cmd.Parameters.AddWithValue ("@Link", user.Link);
-							cmd.Parameters.AddWithValue ("@Password", user.Password);
+							// The password is not kept on the device: the column stays empty.
+							cmd.Parameters.AddWithValue ("@Password", DBNull.Value);
 							cmd.ExecuteNonQuery ();
 					}
 				}

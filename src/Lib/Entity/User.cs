@@ -121,6 +121,7 @@ namespace Lib.Entity
                         catch (Exception e)
                         {
                             Console.WriteLine(e);
+                            mCoordinate = new Coordinate();
                         }
                     }
                 }
@@ -173,11 +174,11 @@ namespace Lib.Entity
             }
             if (!string.IsNullOrEmpty(this.City))
             {
-                // With no zip, the city goes on its own line, even when text is still empty, which
-                // leaves a leading newline.
+                // With no zip, the city goes on its own line below any address.
                 if (string.IsNullOrEmpty(this.Zip))
                 {
-                    text += Environment.NewLine;
+                    if (!string.IsNullOrEmpty(text))
+                        text += Environment.NewLine;
                 }
                 else
                 {

@@ -60,13 +60,12 @@ namespace Lib.Service
 
         /// <summary>
         /// The user id, key and ad id go in the query string because the body holds only the image
-        /// bytes. cKey is not URL-encoded, so reserved characters in it would break the query. ct
-        /// is not passed on.
+        /// bytes. cKey is not URL-encoded, so reserved characters in it would break the query.
         /// </summary>
         public async Task<Response<Image>> UploadImage(int userId, string cKey, int adId,  byte[] data, CancellationToken ct)
         {
             var url = string.Format("?userid={0}&cKey={1}&id={2}&ref=imageupload", userId, cKey, adId);
-            return await Post<Response<Image>>(data, url);
+            return await Post<Response<Image>>(data, url, ct);
         }
 
         /// <summary>

@@ -83,10 +83,9 @@ namespace Lib.Service
             }
         }
         /// <summary>
-        /// Uploads raw bytes to the upload URL with url appended as its query string. This overload
-        /// takes no cancellation token, so an upload cannot be cancelled.
+        /// Uploads raw bytes to the upload URL with url appended as its query string.
         /// </summary>
-        protected async Task<T> Post<T>(byte[] postdata, string url)
+        protected async Task<T> Post<T>(byte[] postdata, string url, CancellationToken ct)
         {
             try
             {
@@ -98,7 +97,7 @@ namespace Lib.Service
                         // no separator.
                         var request = new HttpRequestMessage(HttpMethod.Post, mBaseUploadUrl + url);
                         request.Content = new StreamContent(stream);
-                        var response = await httpClient.SendAsync(request);
+                        var response = await httpClient.SendAsync(request, ct);
 
                         var content = await response.Content.ReadAsStringAsync();
                         if (response.IsSuccessStatusCode)
