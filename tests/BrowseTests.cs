@@ -124,6 +124,10 @@ namespace Tests
 			var word = await Seller(23);
 			var device = SearchFor(word);
 			Assert.Contains("list [ListView] 23 rows (scroll for more)", device.Run("click btn_proceed"));
+			// A page that fails to load is asked for again, not skipped.
+			TestServer.Current.Offline = true;
+			try { Assert.Contains("list [ListView] 23 rows", device.Run("scroll list")); }
+			finally { TestServer.Current.Offline = false; }
 			device.Run("scroll list");
 			var end = device.Run("scroll list");
 			Assert.Contains("list [ListView] 26 rows\n", end);
@@ -238,6 +242,16 @@ namespace Tests
 			var word = await Seller(3);
 			var device = SearchFor(word);
 			OpenFirstAd(device);
+			TestServer.Current.Offline = true;
+			try
+			{
+				var failed = device.Run("click DealerAdsButton");
+				Assert.StartsWith("== Detail", failed);
+				Assert.Contains("title: Fejl", failed);
+				Assert.DoesNotContain("Vent venligst", failed);
+			}
+			finally { TestServer.Current.Offline = false; }
+			device.Run("dialog OK");
 			var dealerAds = device.Run("click DealerAdsButton");
 			Assert.StartsWith("== ResultList", dealerAds);
 			Assert.Equal(3, Regex.Matches(dealerAds, "label_bold: \"Suzuki").Count);

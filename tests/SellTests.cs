@@ -127,9 +127,9 @@ namespace Tests
 			using (var client = new System.Net.WebClient())
 			{
 				Assert.Equal(800, System.Drawing.Image.FromStream(new MemoryStream(client.DownloadData(images[0].Large))).Width);
-				// The camera's photo is scaled down and, having no orientation tag, turned by the app before it is sent.
+				// The camera's photo is scaled down and, having no orientation tag, sent upright.
 				var camera = System.Drawing.Image.FromStream(new MemoryStream(client.DownloadData(images[1].Large)));
-				Assert.Equal(new[] { 1500, 2000 }, new[] { camera.Width, camera.Height });
+				Assert.Equal(new[] { 2000, 1500 }, new[] { camera.Width, camera.Height });
 			}
 		}
 
@@ -150,6 +150,25 @@ namespace Tests
 			var ad = await MyOnlyAd();
 			Assert.False(ad.Active);
 			Assert.DoesNotContain(ad.Id, (await Helper.Current.Search(new Search { Brand = "Kawasaki", Model = "Z900" })).Data.Ads.Select(a => a.Id));
+		}
+
+		[Fact]
+		public void PackagesThatDidNotLoadLeaveProceedWithoutAChoice()
+		{
+			var device = AppDevice.Start();
+			TestServer.Current.Offline = true;
+			try
+			{
+				var intent = new Android.Content.Intent(device.Top, typeof(CYNOVIA.Activities.AdsContent.Configuration.PaymentSelection));
+				intent.PutExtra("mAd", "{\"id\":1}");
+				device.Send(() => device.Top.StartActivity(intent));
+				device.WaitIdle();
+				device.Run("dialog OK");
+			}
+			finally { TestServer.Current.Offline = false; }
+			var proceed = device.Run("click proceed");
+			Assert.StartsWith("== PaymentSelection", proceed);
+			Assert.DoesNotContain("error:", proceed);
 		}
 
 		[Fact]

@@ -79,6 +79,21 @@ namespace Server
 			new Thread(Listen) { IsBackground = true }.Start();
 		}
 
+		/// <summary>Takes the server off the network, as a dropped connection does, or back on.</summary>
+		public bool Offline
+		{
+			set
+			{
+				if (value)
+					mListener.Stop();
+				else
+				{
+					mListener.Start();
+					new Thread(Listen) { IsBackground = true }.Start();
+				}
+			}
+		}
+
 		public void Dispose()
 		{
 			mListener.Close();

@@ -788,11 +788,13 @@ namespace CYNOVIA.Activities.AdsContent
                     StartActivity (intent);
                 } else {
                     if (!string.IsNullOrEmpty (response.Message)) {
-                        StopSpinner ();
+                        ShowResponse (response);
                     }
                 }
             } catch (Exception exception) {
                 Console.WriteLine (exception);
+                StopSpinner ();
+                ShowAlert (mModel.ErrorTitle, exception.Message);
             } finally {
                 mWorking = false;
             }
@@ -883,7 +885,7 @@ namespace CYNOVIA.Activities.AdsContent
 
         private void OnMessageClicked(object sender, EventArgs e)
         {
-            GoogleAnalyticsManager.Current.HandleActionEvent(mModel.AnalyticsCategory, mModel.AnalyticsActionMessage, mAd.Seller.Id.ToString(), mAd.Id);
+            GoogleAnalyticsManager.Current.HandleActionEvent(mModel.AnalyticsCategory, mModel.AnalyticsActionMessage, mAd.Seller == null ? "0" : mAd.Seller.Id.ToString(), mAd.Id);
             var data = JsonConvert.SerializeObject(mAd);
             var intent = new Intent ((Context)this, typeof(SendMessage));
             intent.PutExtra("data", data);

@@ -147,7 +147,7 @@ namespace CYNOVIA.Activities.AdsContent
                 // with 600x600 gives 4 (1000x750), since 8 would drop to 500x375.
                 if (height > reqHeight || width > reqWidth)
                 {
-                    while ((height / inSampleSize) > reqHeight && (width / inSampleSize) > reqWidth) inSampleSize *= 2;
+                    while ((height / (inSampleSize * 2)) > reqHeight && (width / (inSampleSize * 2)) > reqWidth) inSampleSize *= 2;
                 }
 
                 // Capped at 8 so very large photos are not reduced below an eighth of their size.

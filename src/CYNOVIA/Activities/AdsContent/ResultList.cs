@@ -183,6 +183,7 @@ namespace CYNOVIA.Activities.AdsContent
                 ShowSpinner();
             }
 
+            var loaded = false;
             try
             {
                 // Index is the page number sent to the server; appending moves to the next page, a
@@ -216,6 +217,7 @@ namespace CYNOVIA.Activities.AdsContent
                     mAdapter.SetList(mAdList.Ads);
                     mAdapter.SetTotal(mAdList.Total);
                     mAdapter.NotifyDataSetChanged();
+                    loaded = true;
                 }
             }
             catch (ServiceException)
@@ -229,7 +231,9 @@ namespace CYNOVIA.Activities.AdsContent
             }
             finally
             {
-                // Reset in finally so a failed request does not block every later load.
+                // Reset in finally so a failed request does not block every later load, and a page
+                // that did not load is asked for again by the next one.
+                if (addmore && !loaded) mSearch.Index--;
                 mWorking = false;
             }
         }

@@ -147,6 +147,7 @@ namespace CYNOVIA.Activities.AdsContent
             {
                 Console.WriteLine(exc);
                 StopSpinner();
+                ShowAlert(mModel.InvalidTitle, exc.Message);
             }
             finally
             {

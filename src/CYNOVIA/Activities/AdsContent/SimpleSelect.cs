@@ -120,7 +120,7 @@ namespace CYNOVIA.Activities.AdsContent
 				// the second section only Text is compared.
 				place = mSectionOne.FindIndex(x => x.Text == mPicked || x.Description == mPicked);
 
-                if (place == -1)
+                if (place == -1 && mSectionTwo != null)
                 {
 					place = mSectionTwo.FindIndex(x => x.Text == mPicked);
 					// Second-section positions follow the first section's entries. If neither

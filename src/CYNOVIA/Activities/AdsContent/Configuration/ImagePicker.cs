@@ -460,10 +460,11 @@ namespace CYNOVIA.Activities.AdsContent.Configuration
             Matrix matrix = new Matrix();
 
             ExifInterface exif = new ExifInterface(fileName);
-            string rotation = exif.GetAttribute(ExifInterface.TagOrientation);
+            // A missing tag means the photo is upright, as orientation 1 does.
+            string rotation = exif.GetAttribute(ExifInterface.TagOrientation) ?? "1";
 
             // EXIF orientation 3, 6 and 8 rotate by 180, 90 and 270 degrees. Mirrored values are
-            // left as is. A missing tag or an unknown value gets a 90-degree turn.
+            // left as is. An unknown value gets a 90-degree turn.
             if (rotation != null)
             {
                 switch (rotation)

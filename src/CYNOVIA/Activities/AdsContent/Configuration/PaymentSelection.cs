@@ -83,7 +83,8 @@ namespace CYNOVIA.Activities.AdsContent.Configuration
         void OnProceedClicked(object sender, EventArgs e)
         {
             // This uses the same Id ordering as ReloadData, so the index matches the box that was
-            // tapped. mPaymentTypes is null until the products have loaded.
+            // tapped. mPaymentTypes is null until the products have loaded, and then nothing is chosen.
+            if (mPaymentTypes == null) return;
             PaymentType selected = mPaymentTypes.OrderBy(a => a.Id).ToList()[mSelectedIndex];
 
             Intent intent = new Intent(this, typeof(Payment));
@@ -169,6 +170,7 @@ namespace CYNOVIA.Activities.AdsContent.Configuration
             {
                 WriteLine(ex.ToString());
                 StopSpinner();
+                ShowAlert(mModel.ErrorTitle, ex.Message);
             }
         }
 
