@@ -79,13 +79,19 @@ namespace Tests
 		[Fact]
 		public async Task TheRegistrationLookupFillsInWhatTheServerKnows()
 		{
-			await TestServer.SignUp();
+			await TestServer.SignUp(dealer: true);
 			var device = AppDevice.Start(logOff: false);
 			device.Run("menu 1");
-			device.Run("type simple_edit AB 12345");
+			device.Run("type simple_edit XY 98765");
 			var filled = device.Run("click simple_edit_button");
-			Assert.Contains("textview_cubiccm_value [MyEditText] \"689\"", filled);
-			Assert.Contains("textview_topspeed_value [MyEditText] \"214\"", filled);
+			Assert.Contains("textview_cubiccm_value [MyEditText] \"1.254\"", filled);
+			Assert.Contains("textview_topspeed_value [MyEditText] \"220\"", filled);
+			Assert.Contains("activity_advertising_gallery_gallery [ViewPager] page 0 of 1", filled);
+			device.Run("type textview_cubiccm_value 1.260");
+			device.Run("type textview_price_value 185000");
+			device.Run("type textview_km_value 12000");
+			Assert.StartsWith("== Completed", device.Run("click proceed_button"));
+			Assert.Equal(1260, (await MyOnlyAd()).CCM);
 		}
 
 		[Fact]
@@ -200,6 +206,12 @@ namespace Tests
 			Assert.Contains("myads_list [ListView] 20 rows (scroll for more)", mine);
 			var sorted = device.Run("dialog " + Row(device.Run("option 0"), "Årgang - Ældste"));
 			Assert.Contains("[0] image: [miniphotoMC_noimage] | label_bold: \"Yamaha R1\" | label_two: \"2000, motorcykel\"", sorted);
+			// A page that fails to load is asked for again, not skipped.
+			TestServer.Current.Offline = true;
+			try { Assert.Contains("myads_list [ListView] 20 rows", device.Run("scroll myads_list")); }
+			finally { TestServer.Current.Offline = false; }
+			while (device.Screen().Contains("message: Connection refused"))
+				device.Run("dialog OK");
 			device.Run("scroll myads_list");
 			var end = device.Run("scroll myads_list");
 			Assert.Contains("myads_list [ListView] 22 rows", end);

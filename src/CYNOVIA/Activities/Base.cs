@@ -87,6 +87,8 @@ namespace CYNOVIA.Activities
 			}
 		}
 
+		bool mPermissionsRequested;
+
 		protected override void OnResume()
 		{
 			base.OnResume ();
@@ -96,16 +98,13 @@ namespace CYNOVIA.Activities
 				Utils.GoogleAnalyticsManager.Current.HandleActionScreenView (AnalyticsKey, this);
 			}
 
-			// Each missing permission is requested separately with the same request code 2, so a
-			// screen lacking both can trigger two requests on every resume.
-			if (ContextCompat.CheckSelfPermission(this, ReadExternalStorage) != Permission.Granted)
+			// Missing permissions are requested together with request code 2, once per screen, so
+			// the resume that follows a denial does not ask again.
+			if (!mPermissionsRequested && (ContextCompat.CheckSelfPermission(this, ReadExternalStorage) != Permission.Granted
+				|| ContextCompat.CheckSelfPermission(this, WriteExternalStorage) != Permission.Granted))
 			{
-				ActivityCompat.RequestPermissions(this, new[] { Base.ReadExternalStorage }, 2);
-			}
-
-			if (ContextCompat.CheckSelfPermission(this, WriteExternalStorage) != Permission.Granted)
-			{
-				ActivityCompat.RequestPermissions(this, new[] { Base.WriteExternalStorage }, 2);
+				mPermissionsRequested = true;
+				ActivityCompat.RequestPermissions(this, new[] { Base.ReadExternalStorage, Base.WriteExternalStorage }, 2);
 			}
 		}
 

@@ -111,9 +111,10 @@ namespace CYNOVIA.Activities.Login
 			}
 			catch(Exception e)
 			{
-				// Other errors are only logged; the finally block still resets the flag and closes
-				// the spinner.
+				// Other errors are logged and shown; the finally block still resets the flag and
+				// closes the spinner.
 				Console.WriteLine(e.Message);
+				ShowAlert(mModel.ErrorTitle, e.Message);
 			}
 			finally
 			{
@@ -192,6 +193,7 @@ namespace CYNOVIA.Activities.Login
 			{
 				StopSpinner ();
 				Console.WriteLine (e);
+				ShowAlert (mModel.Error, e.Message);
 			}
 			finally
 			{

@@ -334,14 +334,14 @@ namespace CYNOVIA.Activities.Login
 		}
 
 		/// <summary>
-		/// A keystroke that arrives while a lookup is running is dropped, not queued. The final
-		/// postcode may go unlooked-up if it was typed during an earlier request.
+		/// A keystroke that arrives while a lookup is running waits for it, so the final postcode
+		/// is always looked up last.
 		/// </summary>
 		async System.Threading.Tasks.Task CheckZip(string zipText)
 		{
-			if (mWorking)
+			while (mWorking)
 			{
-				return;
+				await System.Threading.Tasks.Task.Delay(50);
 			}
 			mWorking = true;
 
@@ -447,10 +447,10 @@ namespace CYNOVIA.Activities.Login
 			}
 			catch (Exception ex)
 			{
-				// Unexpected errors are only logged. The user sees the spinner close with no
-				// message.
+				// Unexpected errors are logged and shown.
 				System.Console.WriteLine(ex.ToString());
 				StopSpinner();
+				ShowAlert(mModel.Error, ex.Message);
 			}
 			finally
 			{

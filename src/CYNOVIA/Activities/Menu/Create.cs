@@ -310,7 +310,7 @@ namespace CYNOVIA.Activities.Menu
         {
             var inputManager = (InputMethodManager) GetSystemService(Context.InputMethodService);
             // Window.CurrentFocus can be null when no view has focus.
-            inputManager.HideSoftInputFromWindow(Window.CurrentFocus.WindowToken, HideSoftInputFlags.None);
+            inputManager.HideSoftInputFromWindow(Window.CurrentFocus?.WindowToken, HideSoftInputFlags.None);
             // Prevents a second lookup while one is still running.
             if (mLoadingRegData)
                 return;
@@ -489,7 +489,8 @@ namespace CYNOVIA.Activities.Menu
                 mAd.PriceNew = specialPrice;
             }
 
-            if (int.TryParse(mCCMValue.Text, out ccm))
+            // The field may show a thousands separator ("1.254"), as reload and the lookup write it.
+            if (int.TryParse(mCCMValue.Text, NumberStyles.Integer | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out ccm))
             {
                 mAd.CCM = ccm;
             }
@@ -662,9 +663,13 @@ namespace CYNOVIA.Activities.Menu
         /// </summary>
         private async Task ReloadAdData()
         {
-            //Reload images
-            LoadImages(mGalleryAdapter);
-            mGalleryAdapter.NotifyDataSetChanged();
+            // Images are loaded once; a later reload, such as the registration lookup's, keeps the
+            // gallery and mPhotos as they are.
+            if (!mLoaded)
+            {
+                LoadImages(mGalleryAdapter);
+                mGalleryAdapter.NotifyDataSetChanged();
+            }
 
             try
             {
@@ -1472,7 +1477,9 @@ namespace CYNOVIA.Activities.Menu
             //Send Ids in the order the should be to the server
             ReorderList(reorderIds);
 
-            await BeginImageUpload();
+            // An upload chain that is still running takes the new photos from mPhotos itself.
+            if (!mUploadingImages)
+                await BeginImageUpload();
         }
 
         /// <summary>
@@ -1602,8 +1609,9 @@ namespace CYNOVIA.Activities.Menu
                 Console.WriteLine(e);
             }
 
-            // This returns true on failure as well, so callers cannot tell from the result whether
-            // the upload worked.
+            // A failed upload ends the chain, so the next pick starts a new one. This returns true on
+            // failure as well, so callers cannot tell from the result whether the upload worked.
+            mUploadingImages = false;
             return true;
         }
 

@@ -142,13 +142,14 @@ namespace CYNOVIA.Activities.Menu
             {
                 StopSpinner();
 
-                Console.WriteLine(e);
+                HandleServiceException(e);
             }
             catch (Exception e)
             {
                 StopSpinner();
 
                 Console.WriteLine(e);
+                ShowAlert(mModel.ErrorTitle, e.Message);
             }
             finally
             {

@@ -134,6 +134,7 @@ namespace CYNOVIA.Activities.Menu
             {
                 ShowSpinner(mModel.WaitPlease, mModel.GettingAds);
             }
+            var loaded = false;
             try
             {
                 // Index is a page number: 0 restarts the list and each load-more advances by one,
@@ -153,10 +154,12 @@ namespace CYNOVIA.Activities.Menu
 
                 if (res.Success)
                 {
-                    // With no data, the list is emptied but Total keeps its earlier value.
+                    // With no data, a first page empties the list but Total keeps its earlier value; a
+                    // further page adds nothing.
                     if (res.Data == null || res.Data.Ads == null)
                     {
-                        mAdList.Ads = new List<Ad>();
+                        if (!addmore)
+                            mAdList.Ads = new List<Ad>();
                     }
                     else
                     {
@@ -178,6 +181,7 @@ namespace CYNOVIA.Activities.Menu
                     mAdapter.SetTotal(mAdList.Total);
                     mAdapter.SetList(mAdList.Ads);
                     mAdapter.NotifyDataSetChanged();
+                    loaded = true;
                 }
             }
             catch (ServiceException e)
@@ -191,9 +195,12 @@ namespace CYNOVIA.Activities.Menu
                 StopSpinner();
 
                 Console.WriteLine(e.ToString());
+                ShowAlert(mModel.ErrorTitle, e.Message);
             }
             finally
             {
+                // A page that did not load is asked for again by the next load-more.
+                if (addmore && !loaded) mMyAds.Index -= 1;
                 mWorking = false;
             }
 

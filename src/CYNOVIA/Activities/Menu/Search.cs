@@ -1459,7 +1459,8 @@ namespace CYNOVIA.Activities.Menu
         /// </summary>
         async System.Threading.Tasks.Task SearchAds(bool addmore = false)
         {
-            if (mWorking) return;
+            // A search still running is waited for, so this one runs with the newest filters.
+            while (mWorking) await System.Threading.Tasks.Task.Delay(50);
 
             mWorking = true;
             mSpinner.Visibility = ViewStates.Visible;
@@ -1492,6 +1493,11 @@ namespace CYNOVIA.Activities.Menu
 
                     mSpinner.Visibility = ViewStates.Invisible;
                     mSearchButton.Text = string.Format("Søg ({0})", response.Data.Total);
+                }
+                else
+                {
+                    mSearchButton.Text = string.Format("Søg (kunne ikke søge)");
+                    mAdList = null;
                 }
             }
             catch (ServiceException e)
