@@ -121,7 +121,7 @@ namespace Tests
 		[Fact]
 		public async Task ScrollingToTheEndLoadsTheNextPage()
 		{
-			var word = await Seller(23);
+			var word = await Seller(26);
 			var device = SearchFor(word);
 			Assert.Contains("list [ListView] 23 rows (scroll for more)", device.Run("click btn_proceed"));
 			// A page that fails to load is asked for again, not skipped.
@@ -130,7 +130,7 @@ namespace Tests
 			finally { TestServer.Current.Offline = false; }
 			device.Run("scroll list");
 			var end = device.Run("scroll list");
-			Assert.Contains("list [ListView] 26 rows\n", end);
+			Assert.Contains("list [ListView] 30 rows\n", end);
 			Assert.Contains("label_two: \"2000, motorcykel\"", end);
 		}
 

@@ -80,11 +80,11 @@ namespace CYNOVIA.Adapters
         }
 
         /// <summary>
-        /// With ads on, banner rows are counted by treating the item count as a position. For
-        /// example, 10 items give 10 + 2 = 12 rows, and with no items one row remains for the top
-        /// banner.
+        /// With ads on, the banner rows above the last item are counted: one up to 5 items, two up
+        /// to 15, then one more per 10 items. For example, 10 items give 10 + 2 = 12 rows, 16 items
+        /// 16 + 3 = 19, and with no items one row remains for the top banner.
         /// </summary>
-        public override int Count { get { return mItems.Count() + GetNumberOfAdsInList(mItems.Count);  } }
+        public override int Count { get { return mItems.Count() + (!mShowAds ? 0 : mItems.Count <= 5 ? 1 : mItems.Count <= 15 ? 2 : 2 + (mItems.Count - 6) / 10);  } }
 
         /// <summary>
         /// Indexes mItems directly, so the argument is an item index. With ads shown, a row

@@ -135,6 +135,7 @@ namespace CYNOVIA.Adapters
         {
             mItems = new List<TableDataHolder>(pop);
             mItems.AddRange(all);
+            mSections.Clear();
 
             // The empty first section stands for the leading popular block, so section indexes for
             // the letters of all start at 1.
@@ -157,9 +158,9 @@ namespace CYNOVIA.Adapters
         /// <param name="list"> The list. </param>
         public void SetList(List<TableDataHolder> list)
         {
-            // The list is kept by reference, and sections from earlier calls are not cleared, so
-            // letters build up across calls.
+            // The list is kept by reference, and the sections are made again from it.
             mItems = list;
+            mSections.Clear();
 
             foreach (TableDataHolder t in mItems)
             {

@@ -67,7 +67,7 @@ namespace CYNOVIA.Utils
 				var outWidth = options.OutWidth;
 				if (outHeight > height || outWidth > width)
 				{
-					inSampleSize = (width > outHeight) ? outWidth / width : height / height;
+					inSampleSize = (outWidth > outHeight) ? outHeight / height : outWidth / width;
 				}
 			}
 
@@ -171,7 +171,7 @@ namespace CYNOVIA.Utils
 				yp = -radius * width;
 				for (i = -radius; i <= radius; i++)
 				{
-					yi = Math.Max(0, yp) + x;
+					yi = Math.Min(hm * width, Math.Max(0, yp)) + x;
 					rsum += r[yi];
 					gsum += g[yi];
 					bsum += b[yi];

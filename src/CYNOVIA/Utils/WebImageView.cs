@@ -263,6 +263,7 @@ namespace CYNOVIA.Utils
 			if (mBitmap != null)
 			{
 				mBitmap.Recycle();
+				mBitmap = null;
 			}
 
 			if (mAttacher != null)
@@ -322,7 +323,7 @@ namespace CYNOVIA.Utils
 		/// <summary>
 		/// In Rounded mode a circular copy is stored instead of the given bitmap. A null bitmap
 		/// leaves the intrinsic sizes at their previous values. The attacher is created only once
-		/// while ShouldAttach is set.
+		/// while ShouldAttach is set and the view is not disposed.
 		/// </summary>
 		public void SetBitmap(Bitmap bitmap)
 		{
@@ -345,7 +346,7 @@ namespace CYNOVIA.Utils
 
 			SetImageBitmap(mBitmap);
 
-			if (ShouldAttach)
+			if (ShouldAttach && !IsDisposed)
 			{
 				if (mAttacher == null)
 				{
@@ -722,8 +723,8 @@ namespace CYNOVIA.Utils
 									{
 										act.RunOnUiThread(() =>
 											{
-												// Check if it's still around 
-												if(! item.View.IsDisposed)
+												// Check if it's still around and still wants this URL
+												if(! item.View.IsDisposed && item.View.ImageUrl == item.Url)
 												{
 													try
 													{
