@@ -34,6 +34,7 @@ namespace CYNOVIA.Activities.AdsContent
         private ListView mListView;
         private ImageView mCloseButton;
         private bool mWorking = false;
+        private bool mAddClosed;
         private int mSortSelected = 0;
 
         protected override void OnCreate(Bundle bundle)
@@ -109,6 +110,7 @@ namespace CYNOVIA.Activities.AdsContent
                     // next day.
                     if ((DateTime.Now - time).Days < 1)
                     {
+                        mAddClosed = true;
                         FindViewById<RelativeLayout>(Resource.Id.add_wrapper).Visibility = ViewStates.Gone;
                     }
                 }
@@ -125,8 +127,8 @@ namespace CYNOVIA.Activities.AdsContent
         {
             base.OnResume();
             // If no ad has loaded yet the ad view is still Gone, and the wrapper is made visible
-            // again even when it was hidden by the one-day close.
-            if (FindViewById<RelativeLayout>(Resource.Id.add_wrapper).FindViewById<PublisherAdView>(Resource.Id.adView).Visibility == ViewStates.Gone)
+            // again unless the banner was closed within the last day.
+            if (!mAddClosed && FindViewById<RelativeLayout>(Resource.Id.add_wrapper).FindViewById<PublisherAdView>(Resource.Id.adView).Visibility == ViewStates.Gone)
             {
                 FindViewById<RelativeLayout>(Resource.Id.add_wrapper).Visibility = ViewStates.Visible;
             }                
@@ -135,6 +137,7 @@ namespace CYNOVIA.Activities.AdsContent
         private void OnCloseClicked(object sender, EventArgs e)
         {
             FindViewById<RelativeLayout>(Resource.Id.add_wrapper).Visibility = ViewStates.Gone;
+            mAddClosed = true;
             string addTime = System.DateTime.Now.ToString();
             ISharedPreferencesEditor editor = PreferenceManager.GetDefaultSharedPreferences(Android.App.Application.Context).Edit();
             editor.PutString("AddTime", addTime);
@@ -347,7 +350,9 @@ namespace CYNOVIA.Activities.AdsContent
 
                 mAlertDialog.Dismiss();
 
-                // A new sort reloads from page 0 and replaces the list rather than appending.
+                // A new sort reloads from page 0 and replaces the list rather than appending, once
+                // a page still loading has come in.
+                while (mWorking) await Task.Delay(50);
                 await SearchAds(false);
 
             });
