@@ -354,9 +354,10 @@ namespace CYNOVIA.Activities.Login
 				{
 					var response = await Helper.Current.GetCityName(new City { Zip = zip });
 					// The service's town name is HTML-decoded before display. A failed response
-					// writes a fixed Danish message into the town field, and TryCreate sends that
-					// message as the user's city.
-					mCityValue.Text = response.Success ? WebUtility.HtmlDecode(response.Data.Name) : "ikke gyldigt postnummer";
+					// empties the town field and shows a fixed Danish message as its hint, so the
+					// message is never sent as the user's city.
+					mCityValue.Text = response.Success ? WebUtility.HtmlDecode(response.Data.Name) : string.Empty;
+					mCityValue.Hint = response.Success ? mModel.CityHint : "ikke gyldigt postnummer";
 				}
 				catch (System.Exception e)
 				{
