@@ -210,7 +210,7 @@ namespace Tests
 			TestServer.Current.Offline = true;
 			try { Assert.Contains("myads_list [ListView] 20 rows", device.Run("scroll myads_list")); }
 			finally { TestServer.Current.Offline = false; }
-			while (device.Screen().Contains("message: Connection refused"))
+			while (device.Screen().Contains("title: Fejl"))
 				device.Run("dialog OK");
 			device.Run("scroll myads_list");
 			var end = device.Run("scroll myads_list");
