@@ -125,9 +125,7 @@ namespace Tests
 			var device = SearchFor(word);
 			Assert.Contains("list [ListView] 23 rows (scroll for more)", device.Run("click btn_proceed"));
 			// A page that fails to load is asked for again, not skipped.
-			TestServer.Current.Offline = true;
-			try { Assert.Contains("list [ListView] 23 rows", device.Run("scroll list")); }
-			finally { TestServer.Current.Offline = false; }
+			Assert.Contains("list [ListView] 23 rows", TestServer.WhileOffline(() => device.Run("scroll list")));
 			device.Run("scroll list");
 			var end = device.Run("scroll list");
 			Assert.Contains("list [ListView] 30 rows\n", end);
@@ -242,15 +240,10 @@ namespace Tests
 			var word = await Seller(3);
 			var device = SearchFor(word);
 			OpenFirstAd(device);
-			TestServer.Current.Offline = true;
-			try
-			{
-				var failed = device.Run("click DealerAdsButton");
-				Assert.StartsWith("== Detail", failed);
-				Assert.Contains("title: Fejl", failed);
-				Assert.DoesNotContain("Vent venligst", failed);
-			}
-			finally { TestServer.Current.Offline = false; }
+			var failed = TestServer.WhileOffline(() => device.Run("click DealerAdsButton"));
+			Assert.StartsWith("== Detail", failed);
+			Assert.Contains("title: Fejl", failed);
+			Assert.DoesNotContain("Vent venligst", failed);
 			device.Run("dialog OK");
 			var dealerAds = device.Run("click DealerAdsButton");
 			Assert.StartsWith("== ResultList", dealerAds);

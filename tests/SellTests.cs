@@ -162,16 +162,14 @@ namespace Tests
 		public void PackagesThatDidNotLoadLeaveProceedWithoutAChoice()
 		{
 			var device = AppDevice.Start();
-			TestServer.Current.Offline = true;
-			try
+			var intent = new Android.Content.Intent(device.Top, typeof(CYNOVIA.Activities.AdsContent.Configuration.PaymentSelection));
+			intent.PutExtra("mAd", "{\"id\":1}");
+			TestServer.WhileOffline(() =>
 			{
-				var intent = new Android.Content.Intent(device.Top, typeof(CYNOVIA.Activities.AdsContent.Configuration.PaymentSelection));
-				intent.PutExtra("mAd", "{\"id\":1}");
 				device.Send(() => device.Top.StartActivity(intent));
 				device.WaitIdle();
-				device.Run("dialog OK");
-			}
-			finally { TestServer.Current.Offline = false; }
+				return device.Run("dialog OK");
+			});
 			var proceed = device.Run("click proceed");
 			Assert.StartsWith("== PaymentSelection", proceed);
 			Assert.DoesNotContain("error:", proceed);
@@ -207,9 +205,7 @@ namespace Tests
 			var sorted = device.Run("dialog " + Row(device.Run("option 0"), "Årgang - Ældste"));
 			Assert.Contains("[0] image: [miniphotoMC_noimage] | label_bold: \"Yamaha R1\" | label_two: \"2000, motorcykel\"", sorted);
 			// A page that fails to load is asked for again, not skipped.
-			TestServer.Current.Offline = true;
-			try { Assert.Contains("myads_list [ListView] 20 rows", device.Run("scroll myads_list")); }
-			finally { TestServer.Current.Offline = false; }
+			Assert.Contains("myads_list [ListView] 20 rows", TestServer.WhileOffline(() => device.Run("scroll myads_list")));
 			while (device.Screen().Contains("title: Fejl"))
 				device.Run("dialog OK");
 			device.Run("scroll myads_list");

@@ -59,6 +59,14 @@ namespace Tests
 			return response.Data;
 		}
 
+		/// <summary>Runs the action with the server off the network, as a dropped connection, and returns its screen.</summary>
+		public static string WhileOffline(Func<string> action)
+		{
+			Current.Offline = true;
+			try { return action(); }
+			finally { Current.Offline = false; }
+		}
+
 		public static string Get(string path)
 		{
 			using (var client = new WebClient())
