@@ -236,8 +236,7 @@ namespace Lib
 
             try
             {
-                var respone = await Helper.Current.GetCityName(new City { Zip = 8000 });
-                var success = respone.Success;
+                await Helper.Current.GetCityName(new City { Zip = 8000 });
             }
             catch (Exception e)
             {
@@ -246,8 +245,7 @@ namespace Lib
 
             try
             {
-                var response2 = await Helper.Current.GetColors();
-                var success = response2.Success;
+                await Helper.Current.GetColors();
             }
             catch (Exception e)
             {
@@ -256,8 +254,7 @@ namespace Lib
 
             try
             {
-                var response3 = await Helper.Current.GetKinds();
-                var success = response3.Success;
+                await Helper.Current.GetKinds();
             }
             catch (Exception e)
             {
@@ -266,8 +263,7 @@ namespace Lib
 
             try
             {
-                var response4 = await Helper.Current.GetAccessories();
-                var success = response4.Success;
+                await Helper.Current.GetAccessories();
             }
             catch (Exception e)
             {
@@ -276,10 +272,8 @@ namespace Lib
 
             try
             {
-                var response5 = await Helper.Current.GetBrands(true);
-                var response6 = await Helper.Current.GetBrands(false);
-                var success = response5.Success;
-                success = response6.Success;
+                await Helper.Current.GetBrands(true);
+                await Helper.Current.GetBrands(false);
             }
             catch (Exception e)
             {
@@ -289,10 +283,8 @@ namespace Lib
             try
             {
                 var brand = "Kawasaki";
-                var response7 = await Helper.Current.GetModels(true, brand);
-                var response8 = await Helper.Current.GetModels(false, brand);
-                var success = response7.Success;
-                success = response8.Success;
+                await Helper.Current.GetModels(true, brand);
+                await Helper.Current.GetModels(false, brand);
             }
             catch (Exception e)
             {
