@@ -12,7 +12,7 @@ namespace CYNOVIA.Adapters
     public class GenericViewPagerFragment : Fragment
     {
         public int ImageIndex { get; set; }
-        Func<LayoutInflater, ViewGroup, Bundle, View> _view;
+        Func<LayoutInflater, ViewGroup, Bundle, View> mViewFactory;
 
         public event Action<int> OnClickEvent;
 
@@ -27,7 +27,7 @@ namespace CYNOVIA.Adapters
 
         public GenericViewPagerFragment(Func<LayoutInflater, ViewGroup, Bundle, View> view)
         {
-            _view = view;
+            mViewFactory = view;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -37,16 +37,16 @@ namespace CYNOVIA.Adapters
             if (view != null)
                 view.Click += View_Click;
 
-            if (_view == null)
+            if (mViewFactory == null)
                 return view;
 
             // If the factory throws, the error is logged and the base view is returned.
             try
             {
-                var testView = _view(inflater, container, savedInstanceState);
-                testView.Click += View_Click;
+                var pageView = mViewFactory(inflater, container, savedInstanceState);
+                pageView.Click += View_Click;
 
-                return testView;
+                return pageView;
             }
             catch (Exception es)
             {

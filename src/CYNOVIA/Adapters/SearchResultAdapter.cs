@@ -50,7 +50,7 @@ namespace CYNOVIA.Adapters
         /// </summary>
         const int mTypeAdTop = 0;
         const int mTypeAdAfterFive = 4;
-        const int mTypeAdAftenTen = 1;
+        const int mTypeAdAfterTen = 1;
         const int mTypeHighlighted = 2;
         const int mTypeNormal = 3;
 
@@ -240,7 +240,7 @@ namespace CYNOVIA.Adapters
                     }
 
                     break;
-                case mTypeAdAftenTen:
+                case mTypeAdAfterTen:
                 case mTypeAdAfterFive:
                     if (convertView == null)
                     {
@@ -287,7 +287,7 @@ namespace CYNOVIA.Adapters
                     // Converts the row position to an item index by skipping the banner rows above
                     // it.
                     int index = GetIndex(position);
-                    Ad ad2 = mItems.ElementAt(index);
+                    Ad highlightedAd = mItems.ElementAt(index);
 
                     if (convertView == null)
                     {
@@ -318,7 +318,7 @@ namespace CYNOVIA.Adapters
                         holder = (ViewHolder)convertView.GetTag(Resource.Layout.fragment_result_highlighted_list_item);
                     }
 
-                    holder.BoldLabel.Text = String.Format("{0} {1}", DecodeHtml(ad2.Brand), DecodeHtml(ad2.Model));
+                    holder.BoldLabel.Text = String.Format("{0} {1}", DecodeHtml(highlightedAd.Brand), DecodeHtml(highlightedAd.Model));
 
                     // Parity comes from the row position with banner rows included, so with ads on
                     // the striping does not follow item order.
@@ -333,7 +333,7 @@ namespace CYNOVIA.Adapters
 
                     // Every visibility is set in both branches because a recycled row keeps
                     // whatever the previous listing left.
-                    if (ad2.Images.Count == 0)
+                    if (highlightedAd.Images.Count == 0)
                     {
                         holder.Image.SetImageResource(Resource.Drawable.bigphoto_noimage);
                         holder.Counter.Visibility = ViewStates.Gone;
@@ -344,7 +344,7 @@ namespace CYNOVIA.Adapters
 
                     }
                     else {
-                        var imageLarge = ad2.Images[0].Large;
+                        var imageLarge = highlightedAd.Images[0].Large;
                         // Replace rewrites every occurrence in the URL, not only the first.
                         if (imageLarge.Contains("mcimg"))
                             imageLarge = imageLarge.Replace("mcimg", "mcimage");
@@ -353,29 +353,29 @@ namespace CYNOVIA.Adapters
                         holder.Counter.Visibility = ViewStates.Visible;
                         // The counter includes the image in the large slot, while the thumbnails
                         // show images 1 to 3 only.
-                        holder.Counter.Text = ad2.Images.Count.ToString();
+                        holder.Counter.Text = highlightedAd.Images.Count.ToString();
 
-                        if (ad2.Images.Count > 1)
+                        if (highlightedAd.Images.Count > 1)
                         {
-                            ImageLoader.Instance.DisplayImage(ad2.Images[1].ThumbnailMedium, holder.ThumbnailOne, mImageOptionsMC);
+                            ImageLoader.Instance.DisplayImage(highlightedAd.Images[1].ThumbnailMedium, holder.ThumbnailOne, mImageOptionsMC);
                             holder.ThumbnailOne.Visibility = ViewStates.Visible;
                         }
                         else {
                             holder.ThumbnailOne.Visibility = ViewStates.Gone;
                         }
 
-                        if (ad2.Images.Count > 2)
+                        if (highlightedAd.Images.Count > 2)
                         {
-                            ImageLoader.Instance.DisplayImage(ad2.Images[2].ThumbnailMedium, holder.ThumbnailTwo, mImageOptionsMC);
+                            ImageLoader.Instance.DisplayImage(highlightedAd.Images[2].ThumbnailMedium, holder.ThumbnailTwo, mImageOptionsMC);
                             holder.ThumbnailTwo.Visibility = ViewStates.Visible;
                         }
                         else {
                             holder.ThumbnailTwo.Visibility = ViewStates.Gone;
                         }
 
-                        if (ad2.Images.Count > 3)
+                        if (highlightedAd.Images.Count > 3)
                         {
-                            ImageLoader.Instance.DisplayImage(ad2.Images[3].ThumbnailMedium, holder.ThumbnailThree, mImageOptionsMC);
+                            ImageLoader.Instance.DisplayImage(highlightedAd.Images[3].ThumbnailMedium, holder.ThumbnailThree, mImageOptionsMC);
                             holder.ThumbnailThree.Visibility = ViewStates.Visible;
                         }
                         else {
@@ -398,20 +398,20 @@ namespace CYNOVIA.Adapters
                     // "600 ccm, 12,345 km", with the group separator taken from the current
                     // culture.
                     string text = String.Empty;
-                    if (ad2.CCM > 0)
-                        text = string.Format("{0} ccm, ", ad2.CCM);
-                    if (ad2.HorsePower > 0)
-                        text += string.Format("{0} hk, ", ad2.HorsePower);
-                    text += string.Format("{0} km", ad2.Distance.ToString("N0"));
+                    if (highlightedAd.CCM > 0)
+                        text = string.Format("{0} ccm, ", highlightedAd.CCM);
+                    if (highlightedAd.HorsePower > 0)
+                        text += string.Format("{0} hk, ", highlightedAd.HorsePower);
+                    text += string.Format("{0} km", highlightedAd.Distance.ToString("N0"));
 
-                    holder.SecondLabel.Text = String.Format("{0}, {1}, {2}", ad2.Year, ad2.Kind, text);
+                    holder.SecondLabel.Text = String.Format("{0}, {1}, {2}", highlightedAd.Year, highlightedAd.Kind, text);
 
                     // In this row type the route icon follows whether a seller is present, not
                     // mShowRouteIcon.
-                    if (ad2.Seller != null)
+                    if (highlightedAd.Seller != null)
                     {
                         holder.RouteIcon.Visibility = ViewStates.Visible;
-                        holder.ThirdLabel.Text = string.Format("{0} {1}", ad2.Seller.Zip, ad2.Seller.City);
+                        holder.ThirdLabel.Text = string.Format("{0} {1}", highlightedAd.Seller.Zip, highlightedAd.Seller.City);
                     }
                     else
                     {
@@ -421,7 +421,7 @@ namespace CYNOVIA.Adapters
 
                     // A Duty of exactly 1 prefixes the price with "(u. afgift)", and any other
                     // value shows the price alone.
-                    holder.PriceLabel.Text = ad2.Duty == 1 ? string.Format("(u. afgift) {0}", ad2.GetPrice()) : string.Format("{0}", ad2.GetPrice());
+                    holder.PriceLabel.Text = highlightedAd.Duty == 1 ? string.Format("(u. afgift) {0}", highlightedAd.GetPrice()) : string.Format("{0}", highlightedAd.GetPrice());
 
                     break;
                 case mTypeNormal:
@@ -651,7 +651,7 @@ namespace CYNOVIA.Adapters
             if (mShowAds && position == 6)
                 return mTypeAdAfterFive;
             if (mShowAds && IsPositionAd(position))
-                return mTypeAdAftenTen;
+                return mTypeAdAfterTen;
             int index = GetIndex(position);
             if (index > mItems.Count)
                 return mTypeNormal;

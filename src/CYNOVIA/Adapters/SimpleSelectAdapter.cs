@@ -214,8 +214,6 @@ namespace CYNOVIA.Adapters
             // number.
             holder.Number.Text = mShowNumberOfAds ? item.NumberOfAds > 0 ? string.Format("{0}", item.NumberOfAds) : string.Empty : string.Empty;
 
-            TextView t = convertView.FindViewById<TextView>(Resource.Id.text);
-            MyEditText n = convertView.FindViewById<MyEditText>(Resource.Id.number);
             // An item counts as picked if the picked value equals its text, its description or its
             // id as text.
             if (mPicked != null && (item.Text == mPicked ||
@@ -223,30 +221,30 @@ namespace CYNOVIA.Adapters
                                     item.Id.ToString() == mPicked))
             {
                 convertView.SetBackgroundColor(Color.ParseColor("#007aa8"));
-                t.SetTextColor(Color.ParseColor("#ffffff"));
-                n.SetTextColor(Color.ParseColor("#ffffff"));
+                holder.Text.SetTextColor(Color.ParseColor("#ffffff"));
+                holder.Number.SetTextColor(Color.ParseColor("#ffffff"));
             }
             else if (item.Text == "Alle")
             {
                 convertView.SetBackgroundColor(Color.ParseColor("#007aa8"));
-                t.SetTextColor(Color.ParseColor("#ffffff"));
-                n.SetTextColor(Color.ParseColor("#ffffff"));
+                holder.Text.SetTextColor(Color.ParseColor("#ffffff"));
+                holder.Number.SetTextColor(Color.ParseColor("#ffffff"));
             }
             else
             {
                 // Unpicked rows reset colours because recycled rows may carry a previous
                 // highlight.
                 convertView.SetBackgroundColor(Color.ParseColor("#FFFFFF"));
-                t.SetTextColor(Color.ParseColor("#212121"));
-                n.SetTextColor(Color.ParseColor("#6d6d6d"));
+                holder.Text.SetTextColor(Color.ParseColor("#212121"));
+                holder.Number.SetTextColor(Color.ParseColor("#6d6d6d"));
             }
             // This repeats the highlight for "Alle" when a non-empty, non-"0" value is picked; the
             // earlier branch already sets the same colours.
             if (mPicked != null && mPicked != "0" && mPicked != "" && item.Text == "Alle")
             {
                 convertView.SetBackgroundColor(Color.ParseColor("#007aa8"));
-                t.SetTextColor(Color.ParseColor("#ffffff"));
-                n.SetTextColor(Color.ParseColor("#ffffff"));
+                holder.Text.SetTextColor(Color.ParseColor("#ffffff"));
+                holder.Number.SetTextColor(Color.ParseColor("#ffffff"));
             }
 
             return convertView;
