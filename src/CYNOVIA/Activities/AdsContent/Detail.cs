@@ -465,17 +465,17 @@ namespace CYNOVIA.Activities.AdsContent
             //Seller
             mContactSectionView.FindViewById<MyTextView>(Resource.Id.TextViewTitle).Text = mModel.ContactInfo;
             string address = string.Empty;
-            string sellerAddress = string.Empty;
+            string sellerSecondName = string.Empty;
             string sellername = string.Empty;
             if (mAd.Seller != null)
             {
                 address = WebUtility.HtmlDecode(mAd.Seller.GetAddress());
             }
-            // Only dealers fill the second name line, and it takes the seller's LastName. Line 448
-            // hides that line when it is empty.
+            // Only dealers fill the second name line, and it takes the seller's LastName. The line
+            // is hidden below when it is empty.
             if (mAd.Seller != null && mAd.Seller.Dealer)
             {
-                sellerAddress = mAd.Seller.LastName;
+                sellerSecondName = mAd.Seller.LastName;
             }
             if (mAd.Seller != null)
             {
@@ -483,9 +483,9 @@ namespace CYNOVIA.Activities.AdsContent
             }
 
             FindViewById<MyTextView>(Resource.Id.TextViewName).Text = sellername;
-            FindViewById<MyTextView>(Resource.Id.TextViewName2).Text = sellerAddress;
+            FindViewById<MyTextView>(Resource.Id.TextViewName2).Text = sellerSecondName;
             FindViewById<MyTextView>(Resource.Id.TextViewPhones).Text = address;
-            if (string.IsNullOrEmpty(sellerAddress))
+            if (string.IsNullOrEmpty(sellerSecondName))
             {
                 FindViewById<MyTextView>(Resource.Id.TextViewName2).Visibility = ViewStates.Gone;
             }
@@ -887,7 +887,7 @@ namespace CYNOVIA.Activities.AdsContent
         {
             GoogleAnalyticsManager.Current.HandleActionEvent(mModel.AnalyticsCategory, mModel.AnalyticsActionMessage, mAd.Seller == null ? "0" : mAd.Seller.Id.ToString(), mAd.Id);
             var data = JsonConvert.SerializeObject(mAd);
-            var intent = new Intent ((Context)this, typeof(SendMessage));
+            var intent = new Intent (this, typeof(SendMessage));
             intent.PutExtra("data", data);
             StartActivity(intent);
         }
@@ -908,28 +908,28 @@ namespace CYNOVIA.Activities.AdsContent
             {
                 adaptor.AddFragmentView(new Func<LayoutInflater, ViewGroup, Bundle, View>((i, v, b) =>
                 {
-                    var v1 = i.Inflate(Resource.Layout.adsContentOverviewImage, v, false);
-                    (v1.FindViewById<WebImageView>(Resource.Id.ImageView)).SpecificBrokenImageFile = Resource.Drawable.defaultAlertImage;
-                    (v1.FindViewById<WebImageView>(Resource.Id.ImageView)).ShowSpinner(Resource.Drawable.Spinner);
+                    var view = i.Inflate(Resource.Layout.adsContentOverviewImage, v, false);
+                    (view.FindViewById<WebImageView>(Resource.Id.ImageView)).SpecificBrokenImageFile = Resource.Drawable.defaultAlertImage;
+                    (view.FindViewById<WebImageView>(Resource.Id.ImageView)).ShowSpinner(Resource.Drawable.Spinner);
 
-                    return v1;
+                    return view;
                 }), 0, null);
                 return;
             }
 
             // The index passed with each page matches its position in mAd.Images, so PhotoClicked
             // opens the gallery on the same photo.
-            var i2 = 0;
+            var imageIndex = 0;
             foreach (var item in mAd.Images)
             {
                 adaptor.AddFragmentView(new Func<LayoutInflater, ViewGroup, Bundle, View>((i, v, b) =>
                 {
-                    var view1 = i.Inflate(Resource.Layout.adsContentOverviewImage, v, false);
-                    (view1.FindViewById<WebImageView>(Resource.Id.ImageView)).SpecificBrokenImageFile = Resource.Drawable.defaultAlertImage;
-                    (view1.FindViewById<WebImageView>(Resource.Id.ImageView)).LoadAsync(item.Large, true);
+                    var view = i.Inflate(Resource.Layout.adsContentOverviewImage, v, false);
+                    (view.FindViewById<WebImageView>(Resource.Id.ImageView)).SpecificBrokenImageFile = Resource.Drawable.defaultAlertImage;
+                    (view.FindViewById<WebImageView>(Resource.Id.ImageView)).LoadAsync(item.Large, true);
 
-                    return view1;
-                }), i2++, new Action<int>(PhotoClicked));
+                    return view;
+                }), imageIndex++, new Action<int>(PhotoClicked));
             }
         }
 

@@ -72,8 +72,8 @@ namespace CYNOVIA.Activities.AdsContent
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            // 16908332 is Android.Resource.Id.Home; every other menu item saves and closes.
-            if (item.ItemId == 16908332) return base.OnOptionsItemSelected(item);
+            // Every menu item other than the up button saves and closes.
+            if (item.ItemId == Android.Resource.Id.Home) return base.OnOptionsItemSelected(item);
 
             // Only marked rows are returned; with none ticked the result is an empty JSON array.
             List<TableDataHolder> list = mSectionOne.Where(a => a.Marked).ToList();

@@ -249,9 +249,8 @@ namespace CYNOVIA.Activities.AdsContent
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            // 16908332 is the value of Android.Resource.Id.Home; the up button is left to the base
-            // class, and any other item opens the sort dialog.
-            if (item.ItemId == 16908332) return base.OnOptionsItemSelected(item);
+            // The up button is left to the base class, and any other item opens the sort dialog.
+            if (item.ItemId == Android.Resource.Id.Home) return base.OnOptionsItemSelected(item);
 
             OnSortClicked();
             return true;

@@ -36,35 +36,35 @@ namespace CYNOVIA.Activities.AdsContent
             mSectionTwo = new List<TableDataHolder>();
 
 
-            var valueOne = Intent.GetStringExtra("sectionOne");
-            var valueTwo = Intent.GetStringExtra("sectionTwo");
-            var valueThree = Intent.GetIntExtra("selectionType", 0);
+            var sectionOne = Intent.GetStringExtra("sectionOne");
+            var sectionTwo = Intent.GetStringExtra("sectionTwo");
+            var selectionType = Intent.GetIntExtra("selectionType", 0);
             mPicked = Intent.GetStringExtra("picked");
             mPickedColor = Intent.GetIntExtra("pickedColor", -1);
 
-            mTableType = (SelectFromTable.TableType)valueThree;
+            mTableType = (SelectFromTable.TableType)selectionType;
 
             mModel = new SelectFromTable();
             Title = mModel.GetTitle(mTableType);
 
             AddView(Resource.Layout.activity_simple_select);
 
-            if (!string.IsNullOrEmpty(valueOne))
+            if (!string.IsNullOrEmpty(sectionOne))
             {
-                mSectionOne = JsonConvert.DeserializeObject<List<TableDataHolder>>(valueOne);
+                mSectionOne = JsonConvert.DeserializeObject<List<TableDataHolder>>(sectionOne);
             }
 
-            if (!string.IsNullOrEmpty(valueTwo))
+            if (!string.IsNullOrEmpty(sectionTwo))
             {
-                mSectionTwo = JsonConvert.DeserializeObject<List<TableDataHolder>>(valueTwo);
+                mSectionTwo = JsonConvert.DeserializeObject<List<TableDataHolder>>(sectionTwo);
             }
 
             mListView = FindViewById<ListView>(Resource.Id.listView);
 
             // Every table type other than Region and Kind is treated as a colour list.
-            var isColor = mTableType != SelectFromTable.TableType.Region && mTableType != SelectFromTable.TableType.Kind;
+            var showNumberOfAds = mTableType != SelectFromTable.TableType.Region && mTableType != SelectFromTable.TableType.Kind;
 
-            mAdapter = new SimpleSelectAdapter(this, isColor);
+            mAdapter = new SimpleSelectAdapter(this, showNumberOfAds);
 
             // mSectionTwo only becomes null when the "sectionTwo" extra holds JSON null. A missing
             // extra keeps the empty list and still takes the two-section path.

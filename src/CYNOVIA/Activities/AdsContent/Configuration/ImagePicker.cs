@@ -178,10 +178,9 @@ namespace CYNOVIA.Activities.AdsContent.Configuration
             {
                 MediaPicker mp = new MediaPicker(this);
 
-                bool test = mp.IsCameraAvailable;
                 // With a camera the user chooses between camera and album. Without one the album
                 // opens directly.
-                if (test)
+                if (mp.IsCameraAvailable)
                 {
                     AlertDialog.Builder alert = new AlertDialog.Builder(this);
                     alert.SetPositiveButton(mModel.New, (a, b) =>
@@ -268,7 +267,7 @@ namespace CYNOVIA.Activities.AdsContent.Configuration
             {
                 // Creates a unique file under the app's external Pictures folder for the camera to
                 // write into.
-                this.mImageFile = Java.IO.File.CreateTempFile(Guid.NewGuid().ToString(), ".jpg", this.GetExternalFilesDir(Android.OS.Environment.DirectoryPictures)); ;
+                this.mImageFile = Java.IO.File.CreateTempFile(Guid.NewGuid().ToString(), ".jpg", this.GetExternalFilesDir(Android.OS.Environment.DirectoryPictures));
                 // API 19 and below get a plain file Uri. Newer versions get a content Uri from the
                 // FileProvider; the authority string must match the provider declared for the app.
                 if ((int)Android.OS.Build.VERSION.SdkInt <= 19)
@@ -294,7 +293,7 @@ namespace CYNOVIA.Activities.AdsContent.Configuration
         /// </summary>
         void OpenPhotoPick()
         {
-            var mGoogleGalleryPackage = "com.google.android.apps.photos";
+            var googleGalleryPackage = "com.google.android.apps.photos";
 
 
             var imageIntent = new Intent();
@@ -309,7 +308,7 @@ namespace CYNOVIA.Activities.AdsContent.Configuration
                 if (availableActivities[i] != null)
                 {
                     var packageName = availableActivities[i].ActivityInfo.PackageName;
-                    if (mGoogleGalleryPackage.Equals(packageName))
+                    if (googleGalleryPackage.Equals(packageName))
                     {
                         imageIntent.SetComponent(new ComponentName(packageName, availableActivities[i].ActivityInfo.Name));
                         this.StartActivityForResult(imageIntent, this.mGallery);
@@ -326,18 +325,18 @@ namespace CYNOVIA.Activities.AdsContent.Configuration
         bool IsAppInstalled(string packageName)
         {
             PackageManager pm = this.PackageManager;
-            bool app_installed = false;
+            bool appInstalled = false;
             try
             {
                 pm.GetPackageInfo(packageName, PackageInfoFlags.Activities);
-                app_installed = true;
+                appInstalled = true;
             }
             catch (PackageManager.NameNotFoundException ex)
             {
                 WriteLine(ex);
-                app_installed = false;
+                appInstalled = false;
             }
-            return app_installed;
+            return appInstalled;
         }
 
         /// <summary>
@@ -404,15 +403,12 @@ namespace CYNOVIA.Activities.AdsContent.Configuration
 
             else if (requestCode == this.mNewPhoto)
             {
-                // Bounds passed to the decoder. The sample size keeps the decoded image at or
-                // above these, so output is roughly 1400 to 2800 px per side, not exactly 1400.
-                int x = 1400;
-                int y = 1400;
-
                 // Ticks in the name keep each file unique; FileMode.CreateNew throws if the file
                 // already exists.
                 string newPath = System.IO.Path.Combine(Android.OS.Environment.ExternalStorageDirectory.ToString(), "pritatia" + DateTime.Now.Ticks + ".jpg");
-                using (Bitmap bitmap = this.LoadAndResizeBitmap(this.mImageFile.Path, y, x))
+                // Bounds passed to the decoder. The sample size keeps the decoded image at or
+                // above these, so output is roughly 1400 to 2800 px per side, not exactly 1400.
+                using (Bitmap bitmap = this.LoadAndResizeBitmap(this.mImageFile.Path, Lib.Constants.ImageSizeForUpload, Lib.Constants.ImageSizeForUpload))
                 using (var filestream = new FileStream(newPath, FileMode.CreateNew))
                     await bitmap.CompressAsync(Bitmap.CompressFormat.Jpeg, 100, filestream);
 

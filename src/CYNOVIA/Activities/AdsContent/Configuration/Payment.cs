@@ -148,13 +148,11 @@ namespace CYNOVIA.Activities.AdsContent.Configuration
                     mSpinner.Show();
                 }
 
-                string redirectedURL = url;
-
-                if (redirectedURL.StartsWith("http://epay-accepted"))
+                if (url.StartsWith("http://epay-accepted"))
                 {
                     PaymentAccepted();
                 }
-                else if (redirectedURL.StartsWith("http://epay-cancel"))
+                else if (url.StartsWith("http://epay-cancel"))
                 {
                     PaymentDeclined();
                 }
