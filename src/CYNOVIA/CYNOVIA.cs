@@ -26,8 +26,8 @@ namespace CYNOVIA {
 			var hexAlphabet = "0123456789ABCDEF";
 			foreach (byte b in bytes) {
 				// The high nibble comes first, so 0x3F becomes "3F".
-				sb.Append (hexAlphabet [(int)(b >> 4)]);
-				sb.Append (hexAlphabet [(int)(b & 0xF)]);
+				sb.Append (hexAlphabet [b >> 4]);
+				sb.Append (hexAlphabet [b & 0xF]);
 			}
 			return sb.ToString ();
 		}

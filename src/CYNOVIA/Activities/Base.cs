@@ -56,7 +56,7 @@ namespace CYNOVIA.Activities
 		public const string ReadExternalStorage = Android.Manifest.Permission.ReadExternalStorage;
 		public const string WriteExternalStorage = Android.Manifest.Permission.WriteExternalStorage;
 
-		private bool doubleBackExit = false;
+		private bool mDoubleBackExit = false;
 
 		#endregion
 
@@ -110,28 +110,27 @@ namespace CYNOVIA.Activities
 
 		protected void SetupEnableMenu (bool loggedIn)
 		{
-			// This local hides the mModel field and only supplies menu labels.
-			Lib.ViewModels.SlideMenu mModel = new Lib.ViewModels.SlideMenu ();
+			Lib.ViewModels.SlideMenu menuModel = new Lib.ViewModels.SlideMenu ();
 
 			List<Models.SlideMenuModel> items = new List<Models.SlideMenuModel> ();
 			// The last flag marks the entry for the current screen; Create, SendIdea, SendComplain
 			// and Logout are never marked.
-			items.Add (new Models.SlideMenuModel (Models.SlideMenuModel.SlideMenuType.Search, mModel.Search, Resource.Drawable.ic_search, this is Menu.Search));
-			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.Create, mModel.CreateAd, Resource.Drawable.ic_create, false));
-			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.Favorites, mModel.Favorites, Resource.Drawable.ic_favorite, this is Menu.Favorites));
-			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.MyAds, mModel.MyAds, Resource.Drawable.ic_mylist, this is Menu.MyAds));
-			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.Terms, mModel.Terms, Resource.Drawable.ic_menu_contract, this is Menu.Terms));
-			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.Agreement, mModel.Agreement, Resource.Drawable.ic_menu_contract, this is Menu.Aggreement));
-			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.About, mModel.About, Resource.Drawable.ic_about, this is Menu.About));
-			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.SendIdea, mModel.SendIdea, Resource.Drawable.ic_idea, false));
-			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.SendComplain, mModel.SendComplain, Resource.Drawable.ic_complain, false));
+			items.Add (new Models.SlideMenuModel (Models.SlideMenuModel.SlideMenuType.Search, menuModel.Search, Resource.Drawable.ic_search, this is Menu.Search));
+			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.Create, menuModel.CreateAd, Resource.Drawable.ic_create, false));
+			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.Favorites, menuModel.Favorites, Resource.Drawable.ic_favorite, this is Menu.Favorites));
+			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.MyAds, menuModel.MyAds, Resource.Drawable.ic_mylist, this is Menu.MyAds));
+			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.Terms, menuModel.Terms, Resource.Drawable.ic_menu_contract, this is Menu.Terms));
+			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.Agreement, menuModel.Agreement, Resource.Drawable.ic_menu_contract, this is Menu.Aggreement));
+			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.About, menuModel.About, Resource.Drawable.ic_about, this is Menu.About));
+			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.SendIdea, menuModel.SendIdea, Resource.Drawable.ic_idea, false));
+			items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.SendComplain, menuModel.SendComplain, Resource.Drawable.ic_complain, false));
 			if (loggedIn)
 			{
-				items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.Logout, mModel.Logout, Resource.Drawable.ic_logout, false));
+				items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.Logout, menuModel.Logout, Resource.Drawable.ic_logout, false));
 			}
 			else
 			{
-				items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.LogIn, mModel.LogIn, Resource.Drawable.ic_login, this is Menu.Welcome));
+				items.Add(new Models.SlideMenuModel(Models.SlideMenuModel.SlideMenuType.LogIn, menuModel.LogIn, Resource.Drawable.ic_login, this is Menu.Welcome));
 			}
 
 
@@ -166,8 +165,7 @@ namespace CYNOVIA.Activities
 				OpenSearch ();
 				break;
 			case 1:
-				OpenCreate ()
-					;
+				OpenCreate ();
 				break;
 			case 2:
 				OpenFavorites ();
@@ -413,7 +411,7 @@ namespace CYNOVIA.Activities
 			ShowSpinner (title, null);
 		}
 
-		public void ShowSpinnerWidthDefaultMessage(string title)
+		public void ShowSpinnerWithDefaultMessage(string title)
 		{
 			ShowSpinner (title, mModel.WaitPlease);
 		}
@@ -482,20 +480,20 @@ namespace CYNOVIA.Activities
 			}
 			else
 			{
-				if (doubleBackExit)
+				if (mDoubleBackExit)
 				{
 					// Moves the app to the background rather than finishing it.
 					this.MoveTaskToBack(true);
 					return;
 				}
 
-				this.doubleBackExit = true;
+				this.mDoubleBackExit = true;
 
 				Toast.MakeText(this, "Klik på 'BACK' igen for at lukke app'en", ToastLength.Short).Show();
 				// A second back press within these 2000 ms exits; after that the next press shows
 				// the toast again.
 				await Task.Delay(2000);
-				this.doubleBackExit = false;
+				this.mDoubleBackExit = false;
 			}
 		}
 

@@ -30,9 +30,9 @@ namespace CYNOVIA.Activities
 		{
 			// The server prefix is written and committed before the service starts so it can read
 			// it at startup.
-			var sharedPrefs = GetSharedPreferences (MobilePlugin.SharedPrefsName, 0).Edit();
-			sharedPrefs.PutString(MobilePlugin.Serverprefix, "pro");
-			sharedPrefs.Commit ();
+			var editor = GetSharedPreferences (MobilePlugin.SharedPrefsName, 0).Edit();
+			editor.PutString(MobilePlugin.Serverprefix, "pro");
+			editor.Commit ();
 
 			Intent mobilePlugIn = new Intent(this, typeof(MobilePlugin));
 			mobilePlugIn.PutExtra(MobilePlugin.Identifier, "YOUR_GEMIUS_IDENTIFIER");

@@ -133,8 +133,8 @@ namespace CYNOVIA.Activities.Login
 	{
 		#region Fields
 
-		CYNOVIA.Views.MyEditText mEditText;
-		CYNOVIA.Views.MyButton mProcced;
+		CYNOVIA.Views.MyEditText mEmailValue;
+		CYNOVIA.Views.MyButton mProceed;
 		Lib.ViewModels.Login.ForgotPassword mModel;
 		bool mWorking;
 
@@ -153,18 +153,18 @@ namespace CYNOVIA.Activities.Login
 			FindViewById<TextView> (Resource.Id.textView2).Text = mModel.Paragraph;
 			FindViewById<TextView> (Resource.Id.name).Text = mModel.Name;
 
-			mEditText = FindViewById<CYNOVIA.Views.MyEditText> (Resource.Id.nameView);
-			mEditText.Hint = mModel.NameHint;
-			mProcced = FindViewById<CYNOVIA.Views.MyButton> (Resource.Id.Button);
-			mProcced.Text = mModel.Proceed;
-			mProcced.Click += OnProceedClicked;
+			mEmailValue = FindViewById<CYNOVIA.Views.MyEditText> (Resource.Id.nameView);
+			mEmailValue.Hint = mModel.NameHint;
+			mProceed = FindViewById<CYNOVIA.Views.MyButton> (Resource.Id.Button);
+			mProceed.Text = mModel.Proceed;
+			mProceed.Click += OnProceedClicked;
 		}
 
 		private async void OnProceedClicked(object sender, EventArgs e)
 		{
 			// Only a valid e-mail address is sent; invalid input is ignored with no message.
-			if (!string.IsNullOrEmpty (mEditText.Text) && IsValidEmail (mEditText.Text)) {
-				await TryForgotPassword (mEditText.Text);
+			if (!string.IsNullOrEmpty (mEmailValue.Text) && IsValidEmail (mEmailValue.Text)) {
+				await TryForgotPassword (mEmailValue.Text);
 			}
 		}
 
@@ -178,7 +178,7 @@ namespace CYNOVIA.Activities.Login
 
 			try
 			{
-				await Lib.Helper.Current.ForgotPassword(new Lib.Entity.ForgotPassword { Email = mEditText.Text });
+				await Lib.Helper.Current.ForgotPassword(new Lib.Entity.ForgotPassword { Email = mEmailValue.Text });
 				// The spinner is stopped in each branch rather than in finally so it is closed
 				// before the success or error alert is shown.
 				StopSpinner ();

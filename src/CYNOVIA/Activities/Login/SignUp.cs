@@ -57,12 +57,12 @@ namespace CYNOVIA.Activities.Login
 			AnalyticsKey = mModel.AnalyticsKey;
 
 			LinearLayout accountDealer = FindViewById<LinearLayout>(Resource.Id.accountTypeDealer);
-			MyTextView accountDealerFcValue = accountDealer.FindViewById<MyTextView>(Resource.Id.menu_field_name);
-			accountDealerFcValue.Text = mModel.DealerLabel;
+			MyTextView accountDealerValue = accountDealer.FindViewById<MyTextView>(Resource.Id.menu_field_name);
+			accountDealerValue.Text = mModel.DealerLabel;
 
 			LinearLayout accountDealerHint =  FindViewById<LinearLayout>(Resource.Id.dealerRow);
-			MyTextView accountDealerHintSlVlue = accountDealerHint.FindViewById<MyTextView>(Resource.Id.menu_field_value);
-			accountDealerHintSlVlue.Text = mModel.DealerHint;
+			MyTextView accountDealerHintValue = accountDealerHint.FindViewById<MyTextView>(Resource.Id.menu_field_value);
+			accountDealerHintValue.Text = mModel.DealerHint;
 			mDealerBox = accountDealerHint.FindViewById<CheckBox>(Resource.Id.checkBox1);
 			mDealerBox.CheckedChange += OnDealerBoxChanged;
 
@@ -77,8 +77,8 @@ namespace CYNOVIA.Activities.Login
 			mFirstNameValue = FindViewById<MyEditText>(Resource.Id.firstNameValue);
 			mFirstNameValue.Hint = mModel.FirstNameHint;
 
-			MyTextView addressZipcodeSuburb = FindViewById<MyTextView>(Resource.Id.lastName);
-			addressZipcodeSuburb.Text = mModel.LastNameLabel;
+			MyTextView accountNameLastname = FindViewById<MyTextView>(Resource.Id.lastName);
+			accountNameLastname.Text = mModel.LastNameLabel;
 
 			mLastNameValue = FindViewById<MyEditText>(Resource.Id.LastNameValue);
 			mLastNameValue.Hint = mModel.LastNameHint;

@@ -86,8 +86,8 @@ namespace CYNOVIA.Activities.Menu
             image = 10;
         DateTime? mFirstRegistration, mLastServiceAt;
 
-        RelativeLayout _uploadView;
-        TextView _uploadCount, _uploadWarning;
+        RelativeLayout mUploadView;
+        TextView mUploadCount, mUploadWarning;
 
         #region Overrides
 
@@ -128,14 +128,14 @@ namespace CYNOVIA.Activities.Menu
             mGalleryAdapter = new GenericFragmentPagerAdaptor(this.SupportFragmentManager);
             mGalleryPager.Adapter = mGalleryAdapter;
 
-            var mAboutView = FindViewById<LinearLayout>(Resource.Id.sectionOne);
-            mAboutView.FindViewById<MyTextView>(Resource.Id.simple_header).Text = mModel.About;
+            var aboutView = FindViewById<LinearLayout>(Resource.Id.sectionOne);
+            aboutView.FindViewById<MyTextView>(Resource.Id.simple_header).Text = mModel.About;
 
-            var mAdditionalView = FindViewById<LinearLayout>(Resource.Id.sectionTwo);
-            mAdditionalView.FindViewById<MyTextView>(Resource.Id.simple_header).Text = mModel.Additional;
+            var additionalView = FindViewById<LinearLayout>(Resource.Id.sectionTwo);
+            additionalView.FindViewById<MyTextView>(Resource.Id.simple_header).Text = mModel.Additional;
 
-            var mDescriptionView = FindViewById<LinearLayout>(Resource.Id.sectionThree);
-            mDescriptionView.FindViewById<MyTextView>(Resource.Id.simple_header).Text = mModel.Description;
+            var descriptionView = FindViewById<LinearLayout>(Resource.Id.sectionThree);
+            descriptionView.FindViewById<MyTextView>(Resource.Id.simple_header).Text = mModel.Description;
 
             FindViewById<MyTextView>(Resource.Id.registration_id_text).Text = mModel.RegistrationId;
             mRegistrationIdValue = FindViewById<MyEditText>(Resource.Id.simple_edit);
@@ -288,10 +288,10 @@ namespace CYNOVIA.Activities.Menu
             mProceed.Click += OnProceedClicked;
             mDanishRegistrationFeeView.Click += OnRegistrationFeeClicked;
 
-            _uploadView = FindViewById<RelativeLayout>(Resource.Id.sectionUpload);
-            _uploadCount = FindViewById<TextView>(Resource.Id.sectionUploadCount);
-            _uploadWarning = FindViewById<TextView>(Resource.Id.sectionUploadWarning);
-            _uploadWarning.Text = mModel.UploadWarning;
+            mUploadView = FindViewById<RelativeLayout>(Resource.Id.sectionUpload);
+            mUploadCount = FindViewById<TextView>(Resource.Id.sectionUploadCount);
+            mUploadWarning = FindViewById<TextView>(Resource.Id.sectionUploadWarning);
+            mUploadWarning.Text = mModel.UploadWarning;
         }
 
         void OnRegistrationFeeClicked(object sender, EventArgs e)
@@ -409,9 +409,9 @@ namespace CYNOVIA.Activities.Menu
                     }
                 }
             }
-            catch (Exception kv)
+            catch (Exception ex)
             {
-                Console.WriteLine(kv);
+                Console.WriteLine(ex);
             }
             StopSpinner();
             if (!success)
@@ -451,8 +451,8 @@ namespace CYNOVIA.Activities.Menu
                 return;
             }
 
-            double newPrice = 0, specialPrice = 0, price = 0, kmPerLiter = 0, topSpeed = 0, acceleration = 0;
-            int ccm = 0, hp = 0, servicelog_kilometers = 0;
+            double distance = 0, newPrice = 0, price = 0, kmPerLiter = 0, topSpeed = 0, acceleration = 0;
+            int ccm = 0, hp = 0, serviceKilometers = 0;
 
             // When editing, or while the ad has no price, the price field must parse. Otherwise
             // the price already on the ad is kept.
@@ -469,12 +469,11 @@ namespace CYNOVIA.Activities.Menu
                 }
             }
 
-            // The distance is parsed into newPrice, which is used here only as a temporary.
             if(mMine || mAd.Distance == 0)
             {
-                if (double.TryParse(mDistanceValue.Text, out newPrice))
+                if (double.TryParse(mDistanceValue.Text, out distance))
                 {
-                    mAd.Distance = newPrice;
+                    mAd.Distance = distance;
                 }
                 else
                 {
@@ -484,9 +483,9 @@ namespace CYNOVIA.Activities.Menu
             }
 
             // Optional fields that fail to parse leave the ad's current value.
-            if (double.TryParse(mNewPriceValue.Text, out specialPrice))
+            if (double.TryParse(mNewPriceValue.Text, out newPrice))
             {
-                mAd.PriceNew = specialPrice;
+                mAd.PriceNew = newPrice;
             }
 
             // The field may show a thousands separator ("1.254"), as reload and the lookup write it.
@@ -502,14 +501,14 @@ namespace CYNOVIA.Activities.Menu
 
             if (!string.IsNullOrEmpty(mAccellerationValue.Text))
             {
-                var autoAccelVal = mAccellerationValue.Text;
+                var accelerationText = mAccellerationValue.Text;
                 // Dots become commas and the text is parsed with da-DK, so "3.5" and "3,5" both
                 // give 3.5.
-                if (autoAccelVal.Contains('.'))
+                if (accelerationText.Contains('.'))
                 {
-                    autoAccelVal = autoAccelVal.Replace('.', ',');
+                    accelerationText = accelerationText.Replace('.', ',');
                 }
-                if (double.TryParse(autoAccelVal,
+                if (double.TryParse(accelerationText,
                     System.Globalization.NumberStyles.Any, new System.Globalization.CultureInfo("da-DK", false),
                     out acceleration))
                 {
@@ -524,12 +523,12 @@ namespace CYNOVIA.Activities.Menu
 
             if (!string.IsNullOrEmpty(mFuelEfficiencyValue.Text))
             {
-                var autoFuelConValue = mFuelEfficiencyValue.Text;
-                if (autoFuelConValue.Contains('.'))
+                var fuelEfficiencyText = mFuelEfficiencyValue.Text;
+                if (fuelEfficiencyText.Contains('.'))
                 {
-                    autoFuelConValue = autoFuelConValue.Replace('.', ',');
+                    fuelEfficiencyText = fuelEfficiencyText.Replace('.', ',');
                 }
-                if (double.TryParse(autoFuelConValue,
+                if (double.TryParse(fuelEfficiencyText,
                     System.Globalization.NumberStyles.Any, new System.Globalization.CultureInfo("da-DK", false),
                     out kmPerLiter))
                 {
@@ -537,9 +536,9 @@ namespace CYNOVIA.Activities.Menu
                 }
             }
 
-            if (int.TryParse(mServiceAtValue.Text, out servicelog_kilometers))
+            if (int.TryParse(mServiceAtValue.Text, out serviceKilometers))
             {
-                mAd.ServiceRecordKilometers = servicelog_kilometers;
+                mAd.ServiceRecordKilometers = serviceKilometers;
             }
 
             if (!string.IsNullOrEmpty(mVariantValue.Text))
@@ -571,17 +570,17 @@ namespace CYNOVIA.Activities.Menu
                     // confirmation for a dealer and to payment for anyone else.
                     if (mMine && mShouldGoToBuy)
                     {
-                        var buyActivity = new Intent(this, typeof(AdsContent.Configuration.PaymentSelection));
+                        var buyIntent = new Intent(this, typeof(AdsContent.Configuration.PaymentSelection));
 
-                        buyActivity.PutExtra("mAd", JsonConvert.SerializeObject(mAd));
+                        buyIntent.PutExtra("mAd", JsonConvert.SerializeObject(mAd));
 
-                        StartActivity(buyActivity);
+                        StartActivity(buyIntent);
                     }
                     else if (mMine)
                     {
-                        var myAds = new Intent(this, typeof(MyAds));
-                        myAds.AddFlags(ActivityFlags.ClearTask | ActivityFlags.NewTask);
-                        StartActivity(myAds);
+                        var myAdsIntent = new Intent(this, typeof(MyAds));
+                        myAdsIntent.AddFlags(ActivityFlags.ClearTask | ActivityFlags.NewTask);
+                        StartActivity(myAdsIntent);
                     }
                     else if (user.Dealer)
                     {
@@ -591,11 +590,11 @@ namespace CYNOVIA.Activities.Menu
                     }
                     else
                     {
-                        var buyActivity = new Intent(this, typeof(AdsContent.Configuration.PaymentSelection));
+                        var buyIntent = new Intent(this, typeof(AdsContent.Configuration.PaymentSelection));
 
-                        buyActivity.PutExtra("mAd", JsonConvert.SerializeObject(mAd));
+                        buyIntent.PutExtra("mAd", JsonConvert.SerializeObject(mAd));
 
-                        StartActivity(buyActivity);
+                        StartActivity(buyIntent);
                     }
                 }
             }
@@ -604,10 +603,10 @@ namespace CYNOVIA.Activities.Menu
                 StopSpinner();
                 HandleServiceException(se);
             }
-            catch (Exception kv)
+            catch (Exception ex)
             {
                 StopSpinner();
-                Console.WriteLine(kv);
+                Console.WriteLine(ex);
             }
             finally
             {
@@ -939,7 +938,7 @@ namespace CYNOVIA.Activities.Menu
             }
         }
 
-        void OnServiceBookClicked(object IntentSender, EventArgs e)
+        void OnServiceBookClicked(object sender, EventArgs e)
         {
             AlertDialog.Builder dialog = new AlertDialog.Builder(this);
             dialog.SetTitle(mModel.ServiceBook);
@@ -947,8 +946,8 @@ namespace CYNOVIA.Activities.Menu
 
             // Index 0, "Vælg", clears the service record to an empty string. The other options
             // store their own text.
-            ArrayAdapter response = new ArrayAdapter<String>(this, Android.Resource.Layout.SimpleListItemSingleChoice, new string[] { "Vælg", "Ja", "Nej", "Delvist" });
-            dialog.SetSingleChoiceItems(response, 0, (s, evt) =>
+            ArrayAdapter adapter = new ArrayAdapter<String>(this, Android.Resource.Layout.SimpleListItemSingleChoice, new string[] { "Vælg", "Ja", "Nej", "Delvist" });
+            dialog.SetSingleChoiceItems(adapter, 0, (s, evt) =>
             {
                 switch (evt.Which)
                 {
@@ -980,20 +979,20 @@ namespace CYNOVIA.Activities.Menu
             SetDialogColor(mAlertDialog);
         }
 
-        async void OnEquipmentClicked(object IntentSender, EventArgs e)
+        async void OnEquipmentClicked(object sender, EventArgs e)
         {
             try
             {
                 var response = await Lib.Helper.Current.GetAccessories(true);
                 if (response.Success)
                 {
-                    var points = new List<TableDataHolder>();
+                    var rows = new List<TableDataHolder>();
 
                     foreach (var accessory in response.Data)
                     {
                         // Accessories already on the ad come up marked in the multi-select list.
                         var selected = mAd.Accessories != null && mAd.Accessories.Contains(accessory.Id);
-                        points.Add(new TableDataHolder
+                        rows.Add(new TableDataHolder
                         {
                             Id = accessory.Id,
                             Text = WebUtility.HtmlDecode(accessory.Name),
@@ -1002,7 +1001,7 @@ namespace CYNOVIA.Activities.Menu
                         });
                     }
 
-                    var message = JsonConvert.SerializeObject(points);
+                    var message = JsonConvert.SerializeObject(rows);
 
                     var intent = new Intent(this, typeof(AdsContent.MultiSelect));
                     intent.PutExtra("sectionOne", message);
@@ -1010,9 +1009,9 @@ namespace CYNOVIA.Activities.Menu
                     StartActivityForResult(intent, accessory);
                 }
             }
-            catch (Exception kv)
+            catch (Exception ex)
             {
-                Console.WriteLine(kv);
+                Console.WriteLine(ex);
             }
         }
 
@@ -1029,11 +1028,11 @@ namespace CYNOVIA.Activities.Menu
                 StopSpinner();
                 if (response.Success)
                 {
-                    var points = new List<TableDataHolder>();
+                    var rows = new List<TableDataHolder>();
 
                     foreach (var color in response.Data)
                     {
-                        points.Add(new TableDataHolder
+                        rows.Add(new TableDataHolder
                         {
                             Id = color.Id,
                             Text = WebUtility.HtmlDecode(color.Name),
@@ -1041,7 +1040,7 @@ namespace CYNOVIA.Activities.Menu
                         });
                     }
 
-                    var message = JsonConvert.SerializeObject(points);
+                    var message = JsonConvert.SerializeObject(rows);
 
                     var intent = new Intent(this, typeof(AdsContent.SimpleSelect));
                     intent.PutExtra("sectionOne", message);
@@ -1049,10 +1048,10 @@ namespace CYNOVIA.Activities.Menu
                     StartActivityForResult(intent, color);
                 }
             }
-            catch (Exception kv)
+            catch (Exception ex)
             {
                 StopSpinner();
-                Console.WriteLine(kv);
+                Console.WriteLine(ex);
             }
         }
 
@@ -1066,18 +1065,18 @@ namespace CYNOVIA.Activities.Menu
 
                 if (response.Success)
                 {
-                    var points = new List<TableDataHolder>();
+                    var rows = new List<TableDataHolder>();
 
                     foreach (var kind in response.Data)
                     {
-                        points.Add(new TableDataHolder
+                        rows.Add(new TableDataHolder
                         {
                             Text = WebUtility.HtmlDecode(kind.Description),
                             Description = WebUtility.HtmlDecode(kind.Name)
                         });
                     }
 
-                    var message = JsonConvert.SerializeObject(points);
+                    var message = JsonConvert.SerializeObject(rows);
 
                     var intent = new Intent(this, typeof(AdsContent.SimpleSelect));
                     intent.PutExtra("sectionOne", message);
@@ -1085,10 +1084,10 @@ namespace CYNOVIA.Activities.Menu
                     StartActivityForResult(intent, kind);
                 }
             }
-            catch (Exception kv)
+            catch (Exception ex)
             {
                 StopSpinner();
-                Console.WriteLine(kv);
+                Console.WriteLine(ex);
             }
         }
 
@@ -1107,11 +1106,11 @@ namespace CYNOVIA.Activities.Menu
 
                 if (response.Success)
                 {
-                    var points = new List<TableDataHolder>();
+                    var rows = new List<TableDataHolder>();
 
                     foreach (var model in response.Data)
                     {
-                        points.Add(new TableDataHolder
+                        rows.Add(new TableDataHolder
                         {
                             Text = WebUtility.HtmlDecode(model.Name),
                             NumberOfAds = model.NumberOfAds
@@ -1119,7 +1118,7 @@ namespace CYNOVIA.Activities.Menu
                     }
 
                     // An empty list is sent as an empty string instead of "[]".
-                    var message = points.Count > 0 ? JsonConvert.SerializeObject(points) : "";
+                    var message = rows.Count > 0 ? JsonConvert.SerializeObject(rows) : "";
 
                     var intent = new Intent(this, typeof(AdsContent.SimpleSelect));
                     intent.PutExtra("sectionOne", message);
@@ -1127,10 +1126,10 @@ namespace CYNOVIA.Activities.Menu
                     StartActivityForResult(intent, model);
                 }
             }
-            catch (Exception kv)
+            catch (Exception ex)
             {
                 StopSpinner();
-                Console.WriteLine(kv);
+                Console.WriteLine(ex);
             }
         }
 
@@ -1145,18 +1144,18 @@ namespace CYNOVIA.Activities.Menu
 
                 if (response.Success)
                 {
-                    var points = new List<TableDataHolder>();
+                    var rows = new List<TableDataHolder>();
 
                     foreach (var brand in response.Data)
                     {
-                        points.Add(new TableDataHolder
+                        rows.Add(new TableDataHolder
                         {
                             Text = WebUtility.HtmlDecode(brand.Name),
                             NumberOfAds = brand.NumberOfAds
                         });
                     }
 
-                    var message = points.Count > 0 ? JsonConvert.SerializeObject(points) : "";
+                    var message = rows.Count > 0 ? JsonConvert.SerializeObject(rows) : "";
 
                     var intent = new Intent(this, typeof(AdsContent.SimpleSelect));
                     intent.PutExtra("sectionOne", message);
@@ -1164,31 +1163,31 @@ namespace CYNOVIA.Activities.Menu
                     StartActivityForResult(intent, brand);
                 }
             }
-            catch (Exception kv)
+            catch (Exception ex)
             {
                 StopSpinner();
-                Console.WriteLine(kv);
+                Console.WriteLine(ex);
             }
         }
 
         void OnYearClicked(object sender, EventArgs e)
         {
             var startDate = DateTime.Today;
-            var points = new List<TableDataHolder>();
+            var rows = new List<TableDataHolder>();
 
             // Lists years from next year back through 100 years ago, 102 entries in all. For
             // example, in 2024 the list runs from 2025 down to 1924.
             for (var i = 1; i > -101; i--)
             {
-                var d = startDate.AddYears(i).Year;
-                points.Add(new TableDataHolder
+                var listYear = startDate.AddYears(i).Year;
+                rows.Add(new TableDataHolder
                 {
-                    Text = d.ToString(),
-                    Description = d.ToString()
+                    Text = listYear.ToString(),
+                    Description = listYear.ToString()
                 });
             }
 
-            var message = JsonConvert.SerializeObject(points);
+            var message = JsonConvert.SerializeObject(rows);
 
             var intent = new Intent(this, typeof(AdsContent.SimpleSelect));
             intent.PutExtra("sectionOne", message);
@@ -1208,10 +1207,10 @@ namespace CYNOVIA.Activities.Menu
                 switch (requestCode)
                 {
                     case year:
-                        var selectedDate =
+                        var selectedYearRow =
                             JsonConvert.DeserializeObject<TableDataHolder>(data.GetStringExtra("selected"));
                         int selectedYear = 0;
-                        if (int.TryParse(selectedDate.Description, out selectedYear))
+                        if (int.TryParse(selectedYearRow.Description, out selectedYear))
                         {
                             mAd.Year = selectedYear;
                             mYearView.FindViewById<MyTextView>(Resource.Id.simple_text).Text = selectedYear.ToString();
@@ -1365,12 +1364,12 @@ namespace CYNOVIA.Activities.Menu
         async Task StartLoadImages(List<ImagePick> list)
         {
             // Index follows the picker order, counting only entries that have a file path.
-            int cnt = 0;
+            int index = 0;
             foreach (var image in list)
             {
                 if (String.IsNullOrEmpty(image.FilePath)) continue;
 
-                image.Index = cnt++;
+                image.Index = index++;
 
                 if (mAd.Images == null)
                 {
@@ -1541,7 +1540,7 @@ namespace CYNOVIA.Activities.Menu
 
         async Task BeginImageUpload()
         {
-            _uploadView.Visibility = ViewStates.Visible;
+            mUploadView.Visibility = ViewStates.Visible;
             mUploadingImages = true;
 
             if (mUploadedImages == null)
@@ -1552,7 +1551,7 @@ namespace CYNOVIA.Activities.Menu
             // "3 of 5". Once every photo is uploaded the count is one past the total, but the
             // banner is hidden on that same pass.
             int imagesUploaded = mPhotos.Count - mPhotos.Where(x => !this.mUploadedImages.Contains(x.FilePath)).ToList().Count + 1;
-            _uploadCount.Text = String.Format(mModel.UploadQueText, imagesUploaded, mPhotos.Count);
+            mUploadCount.Text = String.Format(mModel.UploadQueText, imagesUploaded, mPhotos.Count);
             // Only photos with a negative Id are uploaded. A positive Id marks an image the server
             // already holds, so a photo re-picked from the existing gallery is never sent again.
             var image = mPhotos.FirstOrDefault(f => !this.mUploadedImages.Contains(f.FilePath) && f.Id < 0);
@@ -1566,7 +1565,7 @@ namespace CYNOVIA.Activities.Menu
             }
             else
             {
-                _uploadView.Visibility = ViewStates.Gone;
+                mUploadView.Visibility = ViewStates.Gone;
                 mUploadingImages = false;
             }
         }
@@ -1576,8 +1575,8 @@ namespace CYNOVIA.Activities.Menu
         {
             try
             {
-                var image = File.ReadAllBytes(filepath);
-                var response = await Lib.Helper.Current.UploadImage(mAd.Id, image);
+                var imageBytes = File.ReadAllBytes(filepath);
+                var response = await Lib.Helper.Current.UploadImage(mAd.Id, imageBytes);
                 if (response.Success)
                 {
                     try

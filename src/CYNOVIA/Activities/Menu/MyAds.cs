@@ -242,9 +242,8 @@ namespace CYNOVIA.Activities.Menu
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            // This id is the Android home/up item and goes to the base class; every other item
-            // opens the sort dialog.
-            if (item.ItemId == 16908332)
+            // The home/up item goes to the base class; every other item opens the sort dialog.
+            if (item.ItemId == Android.Resource.Id.Home)
             {
                 return base.OnOptionsItemSelected(item);
             }

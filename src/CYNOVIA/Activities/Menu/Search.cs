@@ -395,8 +395,7 @@ namespace CYNOVIA.Activities.Menu
             {
                 // Leave 2 sec after for another type letter
                 // then search
-                var valueEntered = mTextValue.Text;
-                mSearch.FreeText = valueEntered;
+                mSearch.FreeText = mTextValue.Text;
                 await SearchAds();
             });
         }
@@ -432,12 +431,12 @@ namespace CYNOVIA.Activities.Menu
         /// This guards against double taps that would open the result list twice. It is cleared
         /// only at the end of the handler.
         /// </summary>
-        bool isSearching = false;
+        bool mIsSearching = false;
         async void OnSearchClicked(object sender, EventArgs e)
         {
-            if (isSearching) return;
+            if (mIsSearching) return;
 
-            isSearching = true;
+            mIsSearching = true;
             // If an earlier search already found ads, the cached list is reused without a new
             // request.
             if (mAdList != null && mAdList.Total > 0)
@@ -480,7 +479,7 @@ namespace CYNOVIA.Activities.Menu
                     StartActivity(intent);
                 }
             }
-            isSearching = false;
+            mIsSearching = false;
         }
 
         void OnPeriodClicked(object sender, EventArgs e)
@@ -702,16 +701,16 @@ namespace CYNOVIA.Activities.Menu
                 }
                 else
                 {
-                    int pri = 0;
-                    int pri2 = 0;
+                    int start = 0;
+                    int end = 0;
 
-                    pri = int.Parse(value1);
-                    pri2 = int.Parse(value2);
+                    start = int.Parse(value1);
+                    end = int.Parse(value2);
 
-                    mSearch.HPStart = pri;
-                    mSearch.HPEnd = pri2;
+                    mSearch.HPStart = start;
+                    mSearch.HPEnd = end;
 
-                    mHorsePowerValue.Text = String.Format("{0} - {1}  HK", pri, pri2);
+                    mHorsePowerValue.Text = String.Format("{0} - {1}  HK", start, end);
                 }
 
                 dialog.Dismiss();
@@ -815,16 +814,16 @@ namespace CYNOVIA.Activities.Menu
                 }
                 else
                 {
-                    int pri = 0;
-                    int pri2 = 0;
+                    int start = 0;
+                    int end = 0;
 
-                    pri = int.Parse(value1);
-                    pri2 = int.Parse(value2);
+                    start = int.Parse(value1);
+                    end = int.Parse(value2);
 
-                    mSearch.CCMStart = pri;
-                    mSearch.CCMEnd = pri2;
+                    mSearch.CCMStart = start;
+                    mSearch.CCMEnd = end;
 
-                    mCCMValue.Text = String.Format("{0} - {1} CCM", pri, pri2);
+                    mCCMValue.Text = String.Format("{0} - {1} CCM", start, end);
                 }
 
                 dialog.Dismiss();
@@ -925,16 +924,16 @@ namespace CYNOVIA.Activities.Menu
                 }
                 else
                 {
-                    int pri = 0;
-                    int pri2 = 0;
+                    int start = 0;
+                    int end = 0;
 
-                    pri = int.Parse(value1);
-                    pri2 = int.Parse(value2);
+                    start = int.Parse(value1);
+                    end = int.Parse(value2);
 
-                    mSearch.DistanceStart = pri;
-                    mSearch.DistanceEnd = pri2;
+                    mSearch.DistanceStart = start;
+                    mSearch.DistanceEnd = end;
 
-                    mDistanceValue.Text = String.Format("{0} - {1} km", pri.ToString("N0"), pri2.ToString("N0"));
+                    mDistanceValue.Text = String.Format("{0} - {1} km", start.ToString("N0"), end.ToString("N0"));
                 }
 
                 dialog.Dismiss();
@@ -1028,27 +1027,27 @@ namespace CYNOVIA.Activities.Menu
 
                 if (value1 == "1980")
                 {
-                    int pri2 = 0;
+                    int end = 0;
 
-                    pri2 = int.Parse(value2);
+                    end = int.Parse(value2);
 
                     mSearch.YearStart = 1900;
-                    mSearch.YearEnd = pri2;
+                    mSearch.YearEnd = end;
 
-                    mYearValue.Text = string.Format("<1980 - {0}", pri2);
+                    mYearValue.Text = string.Format("<1980 - {0}", end);
                 }
                 else
                 {
-                    int pri = 0;
-                    int pri2 = 0;
+                    int start = 0;
+                    int end = 0;
 
-                    pri = int.Parse(value1);
-                    pri2 = int.Parse(value2);
+                    start = int.Parse(value1);
+                    end = int.Parse(value2);
 
-                    mSearch.YearStart = pri;
-                    mSearch.YearEnd = pri2;
+                    mSearch.YearStart = start;
+                    mSearch.YearEnd = end;
 
-                    mYearValue.Text = string.Format("{0} - {1}", pri, pri2);
+                    mYearValue.Text = string.Format("{0} - {1}", start, end);
                 }
 
                 dialog.Dismiss();
@@ -1153,16 +1152,16 @@ namespace CYNOVIA.Activities.Menu
                 }
                 else
                 {
-                    int pri = 0;
-                    int pri2 = 0;
+                    int start = 0;
+                    int end = 0;
 
-                    pri = int.Parse(value1);
-                    pri2 = int.Parse(value2);
+                    start = int.Parse(value1);
+                    end = int.Parse(value2);
 
-                    mSearch.PriceStart = pri;
-                    mSearch.PriceEnd = pri2;
+                    mSearch.PriceStart = start;
+                    mSearch.PriceEnd = end;
 
-                    mPriceValue.Text = String.Format("{0} - {1} kr", pri.ToString("N0"), pri2.ToString("N0"));
+                    mPriceValue.Text = String.Format("{0} - {1} kr", start.ToString("N0"), end.ToString("N0"));
                 }
 
                 dialog.Dismiss();
@@ -1186,11 +1185,11 @@ namespace CYNOVIA.Activities.Menu
 
             try
             {
-                var kinds = await Lib.Helper.Current.GetRegions(true);
+                var regions = await Lib.Helper.Current.GetRegions(true);
 
                 StopSpinner();
 
-                if (kinds.Success)
+                if (regions.Success)
                 {
                     List<TableDataHolder> sectionOne = new List<TableDataHolder>();
 
@@ -1198,7 +1197,7 @@ namespace CYNOVIA.Activities.Menu
                     // string.
                     sectionOne.Add(new TableDataHolder { Text = "Alle", Description = string.Empty});
 
-                    foreach (var region in kinds.Data)
+                    foreach (var region in regions.Data)
                     {
                         sectionOne.Add(new TableDataHolder { Text = WebUtility.HtmlDecode(region.Name), Description = WebUtility.HtmlDecode(region.Key) });
                     }
@@ -1231,11 +1230,11 @@ namespace CYNOVIA.Activities.Menu
 
             try
             {
-                var kinds = await Lib.Helper.Current.GetColors(true);
+                var colors = await Lib.Helper.Current.GetColors(true);
 
                 StopSpinner();
 
-                if (kinds.Success)
+                if (colors.Success)
                 {
                     List<TableDataHolder> sectionOne = new List<TableDataHolder>();
 
@@ -1243,7 +1242,7 @@ namespace CYNOVIA.Activities.Menu
                     // mSearch.Color.
                     sectionOne.Add(new TableDataHolder { Text = "Alle", Description = "Alle" });
 
-                    foreach (var color in kinds.Data)
+                    foreach (var color in colors.Data)
                     {
                         sectionOne.Add(new TableDataHolder { Id = color.Id, Text = WebUtility.HtmlDecode(color.Name), Description = WebUtility.HtmlDecode(color.Name) });
                     }
