@@ -8,7 +8,7 @@ using Lib.ViewModels;
 namespace Lib.ViewModels.Menu
 {
     /// <summary>
-    /// Viewmodel for the Seach view
+    /// Viewmodel for the Search view
     /// </summary>
     public class Search : BaseModel
 	{
