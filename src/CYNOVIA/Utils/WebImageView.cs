@@ -540,8 +540,7 @@ namespace CYNOVIA.Utils
 				{
 					var options = new BitmapFactory.Options {InDither = false, InPurgeable = true, InInputShareable = true};
 
-					var rtnValue = BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length, options);
-					return rtnValue;
+					return BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length, options);
 				}
 				catch (Exception)
 				{
