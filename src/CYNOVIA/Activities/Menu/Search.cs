@@ -1495,14 +1495,14 @@ namespace CYNOVIA.Activities.Menu
                 }
                 else
                 {
-                    mSearchButton.Text = string.Format("Søg (kunne ikke søge)");
+                    mSearchButton.Text = "Søg (kunne ikke søge)";
                     mAdList = null;
                 }
             }
             catch (ServiceException e)
             {
                 HandleServiceException(e);
-                mSearchButton.Text = string.Format("Søg (kunne ikke søge)");
+                mSearchButton.Text = "Søg (kunne ikke søge)";
                 // Clearing the list on failure makes OnSearchClicked search again and not open
                 // stale results.
                 mAdList = null;
@@ -1510,7 +1510,7 @@ namespace CYNOVIA.Activities.Menu
             catch (Exception ex)
             {
                 System.Console.WriteLine(ex);
-                mSearchButton.Text = string.Format("Søg (kunne ikke søge)");
+                mSearchButton.Text = "Søg (kunne ikke søge)";
                 mAdList = null;
             }
             finally
@@ -1655,13 +1655,13 @@ namespace CYNOVIA.Activities.Menu
             var inflater = (LayoutInflater)GetSystemService(Context.LayoutInflaterService);
             mAccessorySwitches = new List<View>();
 
-            foreach (var acc in mAccessories)
+            foreach (var accessory in mAccessories)
             {
                 var view = inflater.Inflate(Resource.Layout.checkbox_accessory, null, false);
-                view.Tag = acc.Id;
+                view.Tag = accessory.Id;
 
                 var text = view.FindViewById<MyTextView>(Resource.Id.tV_text);
-                text.Text = WebUtility.HtmlDecode(acc.Name);
+                text.Text = WebUtility.HtmlDecode(accessory.Name);
 
                 view.Click += OnAccessoryViewClicked;
 
@@ -1682,13 +1682,12 @@ namespace CYNOVIA.Activities.Menu
             var view = (View)sender;
             var id = (int)view.Tag;
 
-            var cb = view.FindViewById<CheckBox>(Resource.Id.checkBox1);
-            cb.Checked = !cb.Checked;
+            var checkBox = view.FindViewById<CheckBox>(Resource.Id.checkBox1);
+            checkBox.Checked = !checkBox.Checked;
 
-            var val = cb.Checked;
 
             // Unchecking removes every copy of the id. Checking appends it.
-            if (mSelectedAccessories.Contains(id) && !val)
+            if (mSelectedAccessories.Contains(id) && !checkBox.Checked)
                 mSelectedAccessories = mSelectedAccessories.Where(a => a != id).ToList();
             else
                 mSelectedAccessories.Add(id);
