@@ -9,8 +9,3 @@ namespace Com.Gemius.Sdk
 		public const string SharedPrefsName = "gemius";
 	}
 }
-
-namespace Gemius.Android.Gemiusaudience
-{
-	class Placeholder { }
-}

@@ -18,7 +18,6 @@ using MC.Views;
 using System.Timers;
 using Android.Support.V4.View;
 using Android.Gms.Ads;
-using Gemius.Android.Gemiusaudience;
 
 namespace CYNOVIA.Activities.Menu
 {
